@@ -71,7 +71,7 @@ public class AdjustController : MonoBehaviour
         }
         else
         {
-            UguiMessageBox.Show("提示", "您确定要删除当前产品吗？", UguiMessageButtonStyle.OkAndCanel, btn => {     if (btn == UguiMessageButton.BtnOk)
+            UguiMessageBox.Show("提示", "您确定要删除当前产品吗？", UguiMessageButtonStyle.OkAndCanel, btn => {     if (btn == UguiMessageButton.Ok)
                                                                                                                         {
                                                                                                                             Destroy(MainController.Init.SelectMode.gameObject);
                                                                                                                             CloseAdjustPanel();
@@ -112,7 +112,7 @@ public class AdjustController : MonoBehaviour
     {
         if (MainController.Init.SelectMode != null)
         {
-            UguiMessageBox.Show("提示", "您确定要删除当前产品吗？", UguiMessageButtonStyle.OkAndCanel, btn => {     if (btn == UguiMessageButton.BtnOk)
+            UguiMessageBox.Show("提示", "您确定要删除当前产品吗？", UguiMessageButtonStyle.OkAndCanel, btn => {     if (btn == UguiMessageButton.Ok)
                                                                                                                     {
                                                                                                                         Destroy(MainController.Init.SelectMode.gameObject);
                                                                                                                         CloseAdjustPanel();

@@ -45,6 +45,7 @@ public class HXBase : MonoBehaviour
     public void Icon_Click(Button Btn)
     {
         string title = Btn.transform.FindChild("TextBG/Label").GetComponent<Text>().text;
+        GlobeClass.GetHXLayout();
 
         // The layout is looked up by this GameObject's own name, so the backdrop has to be named
         // after its layout entry.

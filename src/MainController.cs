@@ -264,6 +264,8 @@ public class MainController : MonoBehaviour {
                             UguiMessageBox.Show("提示", "下载文件失败，文件可能不存在");
                         }
                     });
+                    yield return LoadTexture;
+                    yield return null;
                 }
                 else
                 {

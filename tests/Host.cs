@@ -1,0 +1,133 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Plays the host for the tests: a fresh engine, data folder and server stand-in, and what a scene holds.</summary>
+public static class Host
+{
+    static BrandServer server;
+    public static string Data, ServerData;
+
+    /// <summary>Resets the engine and the scripts' static state; starts a new server stand-in with an empty data folder.</summary>
+    public static void Start(bool withServer = true)
+    {
+        Engine.Reset();
+        server?.Stop();
+        server = null;
+        string root = Path.Combine(Path.GetTempPath(), "lighttest", Guid.NewGuid().ToString("N"));
+        Data = Path.Combine(root, "client");
+        ServerData = Path.Combine(root, "server");
+        Application.persistentDataPath = Data;
+        int port = BrandServer.FreePort();
+        if (withServer) server = BrandServer.Start(port, ServerData);
+        GlobeClass.NetworkUrl = "http://127.0.0.1:" + port;
+        GlobeClass.NetworkApi = GlobeClass.NetworkUrl + "/front/?m=interface";
+        GlobeClass.ProductMenuNodes = null;
+        GlobeClass.ProductDictionary = null;
+        GlobeClass.SceneTypeNodes = null;
+        GlobeClass.ChamferZFList = null;
+        GlobeClass.HXLayout = null;
+        GlobeClass.LayoutMoves = null;
+        GlobeClass.SceneClicks = new Hashtable();
+        UserDataHelper.User_Name = UserDataHelper.Brand = UserDataHelper.Brand_Name = UserDataHelper.Role = UserDataHelper.Permissions = string.Empty;
+        LoginController.DeviceId = string.Empty;
+        ElicitIce.ImagePicker.PickedPicture = null;
+        DeviceCamera.FramePath = null;
+        ShareSheet.LastText = ShareSheet.LastUrl = ShareSheet.LastImagePath = null;
+    }
+
+    /// <summary>A logged-in user of the sample brand, its files in place as FileDownloaded leaves them.</summary>
+    public static void SignIn(string user = "tester", string role = "1")
+    {
+        UserDataHelper.User_Name = user;
+        UserDataHelper.Brand = BrandServer.BrandId;
+        UserDataHelper.Brand_Name = "示例灯饰";
+        UserDataHelper.Role = role;
+        UserDataHelper.Permissions = "111103";
+        UserDataHelper.Loginway = "1";
+        UserDataHelper.ExpirationTime = DateTime.Now.Date.AddDays(30);
+        string brand = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "brand");
+        Copy(Path.Combine(brand, BrandServer.BrandId), GlobeClass.GetBrand_FilePath());
+        Copy(Path.Combine(brand, "scene"), GlobeClass.GetScene_Path());
+        DataHelper.CreateAllSceneDataBase();
+        XmlDocument scenes = new XmlDocument();
+        scenes.Load(Path.Combine(brand, "scene", BrandServer.BrandId + ".xml"));
+        foreach (XmlNode n in scenes.SelectSingleNode("note").ChildNodes)
+            DataHelper.SetScene(n.Attributes["id"].Value, n.Attributes["number"].Value, n.Attributes["src"].Value);
+        UserDataHelper.CreatUserSceneDataBase();
+        GlobeClass.SetProductMenuAndContent();
+    }
+
+    static void Copy(string from, string to)
+    {
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            string t = Path.Combine(to, f.Substring(from.Length + 1));
+            Directory.CreateDirectory(Path.GetDirectoryName(t));
+            File.Copy(f, t, true);
+        }
+    }
+
+    /// <summary>Loads scene NAME built from Scenes/NAME.xml (what the scene holds), runs two frames, returns its root.</summary>
+    public static GameObject Scene(string name, LoadSceneMode mode = LoadSceneMode.Single)
+    {
+        GameObject root = null;
+        SceneManager.RegisterScene(name, () =>
+        {
+            root = UnityEngine.Object.Instantiate(Resources.Load("Scenes/" + name)) as GameObject;
+            root.name = name;
+        });
+        SceneManager.LoadScene(name, mode);
+        Engine.Frames(2);
+        return root;
+    }
+
+    public static void Until(Func<bool> done, int frames = 3000)
+    {
+        Assert.True(Engine.RunUntil(done, frames), "timed out");
+    }
+
+    /// <summary>The texts of every active Text in the loaded scenes.</summary>
+    public static string[] Texts()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.text).ToArray();
+    }
+
+    public static bool Shows(string text)
+    {
+        return Texts().Any(t => t != null && t.Contains(text));
+    }
+
+    /// <summary>Waits until a message box shows TEXT, then presses its OK button.</summary>
+    public static void Confirm(string text)
+    {
+        Until(() => Shows(text));
+        GameObject.Find("UguiMessageBox").transform.Find("Panel/Ok").GetComponent<Button>().onClick.Invoke();
+        Engine.Frame();
+    }
+
+    public static void Click(GameObject root, string path)
+    {
+        Transform t = root.transform.Find(path);
+        Assert.True(t != null, "no " + path);
+        Toggle toggle = t.GetComponent<Toggle>();
+        if (toggle != null) toggle.isOn = true;
+        else t.GetComponent<Button>().onClick.Invoke();
+        Engine.Frame();
+    }
+
+    public static void Type(GameObject root, string path, string text)
+    {
+        InputField field = root.transform.Find(path).GetComponent<InputField>();
+        field.text = text;
+        field.onEndEdit.Invoke(text);
+    }
+}
