@@ -548,7 +548,7 @@ public class GlobeClass : MonoBehaviour
 
     public static string GetUrlParameter(string Url, string ParameterName)
     {
-        Regex r = new Regex(@"(?:^|/?|&)" + ParameterName + @"=([^&]*)(?:&|$)");
+        Regex r = new Regex(@"(?:^|\?|&)" + ParameterName + @"=([^&]*)(?:&|$)");
         Match m = r.Match(Url.ToLower());
 
         if (m.Success)
