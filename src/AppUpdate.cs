@@ -103,7 +103,7 @@ public class AppUpdate : MonoBehaviour
 
     /// <summary>
     /// Polls every two seconds and shows the notice once nothing else is on screen and no download
-    /// object exists.
+    /// is in progress.
     /// </summary>
     IEnumerator IWaitingMessage()
     {
@@ -111,7 +111,7 @@ public class AppUpdate : MonoBehaviour
         yield return new WaitForSeconds(2);
         while (!Message)
         {
-            if (UguiWaitingBox.WaitingBox == null && !UguiMessageBox.IsShow && FileDownloaded.Init == null)
+            if (UguiWaitingBox.WaitingBox == null && !UguiMessageBox.IsShow && (FileDownloaded.Init == null || !FileDownloaded.Init.GetDownState()))
             {
                 Message = true;
                 UguiMessageBox.Show("提示", "检测到可用的版本更新，请更新\n最新版本" + serverVersion, UguiMessageButtonStyle.Ok, (Ubtn) =>

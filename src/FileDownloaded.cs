@@ -54,6 +54,7 @@ public class FileDownloaded : MonoBehaviour
         if (!File.Exists(VersionPath) || File.ReadAllText(VersionPath) != Version)
         {
             IsDown = true;
+            UguiWaitingBox.Close();
             LoginController.Init.DownLoadWindows.SetActive(true);
             ImageSlider Progress = LoginController.Init.DownLoadProgress;
             Progress.SetValue(0, 0);
