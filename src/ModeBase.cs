@@ -130,7 +130,7 @@ public class ModeBase : MonoBehaviour, IDragHandler, IPointerEnterHandler,
         }
         else
         {
-            if (ModePlans[PlanIndex].PlanImage.Length > 0)
+            if (ModePlans.Count > 0 && ModePlans[PlanIndex].PlanImage.Length > 0)
             {
                 GetComponent<Image>().sprite = ImageTool.CreatSprite(ModePlans[PlanIndex].PlanImage, TextureFormat.RGBA32);
             }
@@ -158,7 +158,7 @@ public class ModeBase : MonoBehaviour, IDragHandler, IPointerEnterHandler,
         }
         else
         {
-            if (ModePlans[PlanIndex].PlanImage.Length > 0)
+            if (ModePlans.Count > 0 && ModePlans[PlanIndex].PlanImage.Length > 0)
             {
                 GetComponent<Image>().sprite = ImageTool.CreatSprite(ModePlans[PlanIndex].PlanImage, TextureFormat.RGBA32);
             }
@@ -369,7 +369,7 @@ public class ModeBase : MonoBehaviour, IDragHandler, IPointerEnterHandler,
         }
         else
         {
-            if (ModePlans[PlanIndex].PlanImage.Length > 0)
+            if (ModePlans.Count > 0 && ModePlans[PlanIndex].PlanImage.Length > 0)
             {
                 GetComponent<Image>().sprite = ImageTool.CreatSprite(ModePlans[PlanIndex].PlanImage, TextureFormat.RGBA32);
             }

@@ -66,6 +66,14 @@ public static class Host
         GlobeClass.SetProductMenuAndContent();
     }
 
+    /// <summary>USER's account on the server stand-in, as registration leaves it; the server restarts on it.</summary>
+    public static void Account(string user = "tester")
+    {
+        server.Stop();
+        File.WriteAllText(Path.Combine(ServerData, "data.xml"), "<data><user name='" + user + "' brand='" + BrandServer.BrandId + "' role='1'/></data>");
+        server = BrandServer.Start(new Uri(GlobeClass.NetworkUrl).Port, ServerData);
+    }
+
     static void Copy(string from, string to)
     {
         foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
