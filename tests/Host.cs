@@ -66,6 +66,16 @@ public static class Host
         GlobeClass.SetProductMenuAndContent();
     }
 
+    /// <summary>USER's account of the sample brand on the server stand-in: the server restarts (new port) with that record alone.</summary>
+    public static void Account(string user = "tester")
+    {
+        server.Stop();
+        File.WriteAllText(Path.Combine(ServerData, "data.xml"), "<data><user name='" + user + "' brand='" + BrandServer.BrandId + "' role='1'/></data>");
+        server = BrandServer.Start(BrandServer.FreePort(), ServerData);
+        GlobeClass.NetworkUrl = server.Url;
+        GlobeClass.NetworkApi = server.Url + "/front/?m=interface";
+    }
+
     static void Copy(string from, string to)
     {
         foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
