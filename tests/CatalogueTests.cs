@@ -74,16 +74,13 @@ public class CatalogueTests
     [Fact]
     public void FavouriteGoesToFileAndServerAndFilters()
     {
-        Host.Start(false);
-        Directory.CreateDirectory(Host.ServerData);
-        File.WriteAllText(Host.ServerData + "/data.xml", "<data><user name=\"tester\"/></data>");
-        BrandServer s = BrandServer.Start(new Uri(GlobeClass.NetworkUrl).Port, Host.ServerData);
+        Host.Start();
+        Host.Account();
         Host.SignIn();
         GameObject p = Host.Scene("PeiDeng");
         Tiles(p, "101", "102");
         Tap(p, "Panel/Page/List/102/Collection");
         Host.Until(() => File.ReadAllText(Host.ServerData + "/data.xml").Contains("<favorite user=\"tester\" brand=\"1\" product=\"102\" />"));
-        s.Stop();
         Assert.True(Host.Shows("收藏成功"));
         Assert.Contains("<xml id=\"102\" />", File.ReadAllText(GlobeClass.GetUserProduct_Path() + "/ProductCollection.xml"));
         Host.Click(p, "Panel/Favourites");
