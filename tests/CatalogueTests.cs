@@ -80,8 +80,8 @@ public class CatalogueTests
         GameObject p = Host.Scene("PeiDeng");
         Tiles(p, "101", "102");
         Tap(p, "Panel/Page/List/102/Collection");
-        Host.Until(() => File.ReadAllText(Host.ServerData + "/data.xml").Contains("<favorite user=\"tester\" brand=\"1\" product=\"102\" />"));
-        Assert.True(Host.Shows("收藏成功"));
+        Host.Until(() => Host.ServerFile("data.xml").Contains("<favorite user=\"tester\" brand=\"1\" product=\"102\" />"));
+        Host.Until(() => Host.Shows("收藏成功"));
         Assert.Contains("<xml id=\"102\" />", File.ReadAllText(GlobeClass.GetUserProduct_Path() + "/ProductCollection.xml"));
         Host.Click(p, "Panel/Favourites");
         Tiles(p, "102");

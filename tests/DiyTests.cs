@@ -70,7 +70,7 @@ public class DiyTests
 
     static bool Used(string id, int n)
     {
-        try { return XDocument.Load(Path.Combine(Host.ServerData, "data.xml")).Root.Elements("use").Any(e => (string)e.Attribute("id") == id && (int)e.Attribute("num") == n); }
+        try { return XDocument.Parse(Host.ServerFile("data.xml")).Root.Elements("use").Any(e => (string)e.Attribute("id") == id && (int)e.Attribute("num") == n); }
         catch { return false; }
     }
 

@@ -37,6 +37,10 @@ public static class Host
         GlobeClass.HXLayout = null;
         GlobeClass.LayoutMoves = null;
         GlobeClass.SceneClicks = new Hashtable();
+        GlobeClass.HideSceneName = GlobeClass.UnLoadSceneName = string.Empty;
+        GlobeClass.OpenSceneName = "JXKT110";
+        MainController.IsLoadModeAdditive = false;
+        ProductController.ProductId = PlanController.ReductionPlanPath = string.Empty;
         UserDataHelper.User_Name = UserDataHelper.Brand = UserDataHelper.Brand_Name = UserDataHelper.Role = UserDataHelper.Permissions = string.Empty;
         LoginController.DeviceId = string.Empty;
         ElicitIce.ImagePicker.PickedPicture = null;
@@ -72,6 +76,13 @@ public static class Host
         server.Stop();
         File.WriteAllText(Path.Combine(ServerData, "data.xml"), "<data><user name='" + user + "' brand='" + BrandServer.BrandId + "' role='1'/></data>");
         server = BrandServer.Start(new Uri(GlobeClass.NetworkUrl).Port, ServerData);
+    }
+
+    /// <summary>The server stand-in's file NAME, read without blocking its writes to it.</summary>
+    public static string ServerFile(string name)
+    {
+        using (var s = new FileStream(Path.Combine(ServerData, name), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        using (var r = new StreamReader(s)) return r.ReadToEnd();
     }
 
     static void Copy(string from, string to)

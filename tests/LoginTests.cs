@@ -31,7 +31,7 @@ public class LoginTests
 
     static string Code(string line)
     {
-        return File.ReadAllLines(Path.Combine(Host.ServerData, "server.log")).Last(l => l.StartsWith(line)).Split(' ')[2];
+        return Host.ServerFile("server.log").Split('\n').Last(l => l.StartsWith(line)).Split(' ')[2];
     }
 
     // An account on the server (password pw1, phone +86139), registered through the protocol.
@@ -66,7 +66,7 @@ public class LoginTests
     {
         GameObject view = GameObject.Find("ImageCodeView");
         string id = "IMAGECODE " + typeof(ImageCodeView).GetField("CodeId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view.GetComponent<ImageCodeView>());
-        Host.Until(() => File.ReadAllText(Path.Combine(Host.ServerData, "server.log")).Contains(id));
+        Host.Until(() => Host.ServerFile("server.log").Contains(id));
         Host.Type(view, "Panel/CodeInputField", code ?? Code(id));
         Host.Click(view, "Panel/Ok");
     }

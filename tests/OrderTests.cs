@@ -136,7 +136,7 @@ public class OrderTests
         Host.Click(s, Adr + "AddressEditor/Add");
         Host.Confirm("是否将信息添加到客户列表");
         Host.Confirm("客户添加成功");
-        Assert.Contains("<customer user=\"tester\" name=\"张三\" phone=\"13800000000\" address=\"北京路1号\" />", File.ReadAllText(Host.ServerData + "/data.xml"));
+        Assert.Contains("<customer user=\"tester\" name=\"张三\" phone=\"13800000000\" address=\"北京路1号\" />", Host.ServerFile("data.xml"));
         Host.Click(s, Adr + "AddressInformation/Edit");
         Assert.True(s.transform.Find(Adr + "AddressEditor").gameObject.activeSelf);
         Assert.Equal("", OrderController.Init.CustomerName);
@@ -195,7 +195,7 @@ public class OrderTests
         Host.Click(s, "OrderWindows/Other/Way/1");
         Host.Click(s, "OrderUI/Submit");
         Host.Until(() => Host.Shows("订单提交成功。\n订单编号是："));
-        string d = File.ReadAllText(Host.ServerData + "/data.xml"), n = Directory.GetDirectories(Host.ServerData + "/orders").Single(), plan = Directory.GetDirectories(Dir).Single();
+        string d = Host.ServerFile("data.xml"), n = Directory.GetDirectories(Host.ServerData + "/orders").Single(), plan = Directory.GetDirectories(Dir).Single();
         Assert.Contains("user=\"tester\" time=", d);
         Assert.Contains("pro=\"101*12.5*2*白色$103*0*1*\" shipping=\"1\" other=\"10\" remaks=\"尽快\" sname=\"李四\" saddress=\"南京路2号\" stel=\"13900000000\" total=\"35\"", d);
         Assert.True(Host.Shows(Path.GetFileName(n)));
