@@ -111,7 +111,7 @@ public static class Host
 
     public static void Until(Func<bool> done, int frames = 3000)
     {
-        Assert.True(Engine.RunUntil(done, frames), "timed out");
+        Assert.True(Engine.RunUntil(done, frames), "timed out; shown: " + string.Join("|", Texts()));
     }
 
     /// <summary>The texts of every active Text in the loaded scenes.</summary>
