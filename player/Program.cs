@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-/// <summary>Plays the host for the login scene: settings, scene "Login", the frame loop and typed commands.</summary>
+/// <summary>Plays the host: settings, the scenes Login, PeiDeng and DIY, the frame loop and typed commands.</summary>
 public static class Program
 {
     public static void Main(string[] args)
@@ -16,7 +18,7 @@ public static class Program
         GlobeClass.NetworkUrl = "http://" + (Environment.GetEnvironmentVariable("BRAND_SERVER") ?? "127.0.0.1:8080");
         GlobeClass.NetworkApi = GlobeClass.NetworkUrl + "/front/?m=interface";
         Application.persistentDataPath = Path.GetFullPath(args.Length > 0 ? args[0] : "data");
-        SceneManager.RegisterScene("Login", () => Build("Login"));
+        RegisterScenes();
         SceneManager.LoadScene("Login");
         var commands = new ConcurrentQueue<string>();
         new Thread(() =>
@@ -35,6 +37,12 @@ public static class Program
                 catch (Exception e) { Console.WriteLine("error: " + e.Message); }
             }
         }
+    }
+
+    /// <summary>Every scene that the scripts load by name, each built from Resources Scenes/NAME.</summary>
+    public static void RegisterScenes()
+    {
+        foreach (string name in new[] { "Login", "PeiDeng", "DIY" }) SceneManager.RegisterScene(name, () => Build(name));
     }
 
     /// <summary>Builds scene NAME from Resources Scenes/NAME: its root starts inactive, each child becomes a root of the scene.</summary>
@@ -56,18 +64,32 @@ public static class Program
                     string state = Describe(t);
                     if (state != null) Console.WriteLine(PathOf(t) + "  " + state);
                 }
+                if (Application.lastOpenedURL != null) Console.WriteLine("-- opened " + Application.lastOpenedURL);
+                if (ShareSheet.LastImagePath != null || ShareSheet.LastUrl != null) Console.WriteLine("-- shared " + string.Join(" | ", ShareSheet.LastText, ShareSheet.LastUrl, ShareSheet.LastImagePath));
                 Console.WriteLine("-- scene " + SceneManager.GetActiveScene().name);
                 break;
             case "type":
-                InputField field = Find(w[1]).GetComponent<InputField>();
                 string text = w.Length > 2 ? w[2] : string.Empty;
+                Slider slider = Find(w[1]).GetComponent<Slider>();
+                if (slider != null)
+                {
+                    slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+                    break;
+                }
+                InputField field = Find(w[1]).GetComponent<InputField>();
                 field.text = text;
                 field.onEndEdit.Invoke(text);
                 break;
             case "click":
-                GameObject target = Find(w[1]);
-                if (target.GetComponent<Toggle>() != null) target.GetComponent<Toggle>().isOn = true;
-                else target.GetComponent<Button>().OnPointerClick(null);
+                if (!ExecuteEvents.Execute(Find(w[1]), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler))
+                    Console.WriteLine("nothing to click at " + w[1]);
+                break;
+            case "drag":
+                string[] xy = w[2].Split(' ');
+                Drag(Find(w[1]), new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture)));
+                break;
+            case "camera":
+                DeviceCamera.FramePath = Path.GetFullPath(w[1]);
                 break;
             case "quit":
                 Application.Quit();
@@ -75,9 +97,21 @@ public static class Program
             case "":
                 break;
             default:
-                Console.WriteLine("commands: show | type PATH TEXT | click PATH | quit");
+                Console.WriteLine("commands: show | type PATH TEXT | click PATH | drag PATH X Y | camera FILE | quit");
                 break;
         }
+    }
+
+    /// <summary>Presses on TARGET, drags to the screen point TO and releases there.</summary>
+    public static void Drag(GameObject target, Vector2 to)
+    {
+        Vector2 from = target.transform.position;
+        PointerEventData e = new PointerEventData(EventSystem.current) { position = from, delta = to - from, pointerPress = target, eligibleForClick = true };
+        Input.mousePosition = from;
+        ExecuteEvents.Execute(target, e, ExecuteEvents.beginDragHandler);
+        e.position = Input.mousePosition = to;
+        ExecuteEvents.Execute(target, e, ExecuteEvents.dragHandler);
+        ExecuteEvents.Execute(target, e, ExecuteEvents.endDragHandler);
     }
 
     static GameObject Find(string path)
@@ -89,6 +123,8 @@ public static class Program
 
     static string Describe(Transform t)
     {
+        if (t.GetComponent<ModeBase>() != null) return "[light] " + t.localPosition;
+        if (t.GetComponent<Slider>() != null) return "[slider] " + t.GetComponent<Slider>().value;
         if (t.GetComponent<Text>() != null) return "\"" + t.GetComponent<Text>().text.Replace("\n", "\\n") + "\"";
         if (t.GetComponent<InputField>() != null) return "[input] " + t.GetComponent<InputField>().text;
         if (t.GetComponent<Toggle>() != null) return t.GetComponent<Toggle>().isOn ? "[x]" : "[ ]";

@@ -13,6 +13,11 @@ public class MenuController : MonoBehaviour
         Init = this;
     }
 
+    void Start()
+    {
+        FloatingController.Show();
+    }
+
     public void SelectPeiDeng()
     {
         SceneViewer.Show((id, Texture) =>

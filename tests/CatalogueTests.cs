@@ -29,11 +29,15 @@ public class CatalogueTests
     {
         GameObject p = Open();
         Tiles(p, "101", "102");
+        Host.Click(p, "Panel/Filter");
         Assert.True(Host.Shows("编号：XD-101") && Host.Shows("吊灯") && !Host.Shows("水晶吊灯"));
-        Host.Click(p, "Tree/12");
-        Host.Click(p, "Tree/13");
+        Host.Click(p, "FilterPanel/Tree/12");
+        Host.Click(p, "FilterPanel/Tree/13");
         Tiles(p, "103");
         Assert.True(Host.Shows("水晶吊灯"));
+        Engine.Frames(15);
+        Host.Click(p, "FilterBlocker");
+        Host.Until(() => !p.transform.Find("FilterPanel").gameObject.activeSelf);
     }
 
     [Fact]
@@ -224,14 +228,15 @@ public class CatalogueTests
         GlobeClass.ProductMenuNodes = d.DocumentElement.ChildNodes;
         GameObject p = Host.Scene("PeiDeng");
         Host.Confirm("该系列暂无产品");
+        Host.Click(p, "Panel/Filter");
         Assert.Equal("22", p.GetComponentInChildren<MyTreeView>().FristSelectItemId);
-        Assert.Equal(new[] { "20", "21", "22", "11" }, p.transform.Find("Tree").Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new[] { "20", "21", "22", "11" }, p.transform.Find("FilterPanel/Tree").Cast<Transform>().Select(t => t.name));
         Assert.True(Host.Shows("丙"));
-        Host.Click(p, "Tree/20");
+        Host.Click(p, "FilterPanel/Tree/20");
         Assert.False(Host.Shows("乙") || Host.Shows("丙"));
-        Host.Click(p, "Tree/20");
+        Host.Click(p, "FilterPanel/Tree/20");
         Assert.True(Host.Shows("乙") && !Host.Shows("丙"));
-        Host.Click(p, "Tree/11");
+        Host.Click(p, "FilterPanel/Tree/11");
         Tiles(p, "101", "102");
     }
 }

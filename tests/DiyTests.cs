@@ -9,7 +9,7 @@ using Xunit;
 
 public class DiyTests
 {
-    GameObject diy, floor;
+    GameObject diy;
     Transform Lights => diy.transform.Find("Lights");
     ModeBase Mode(int i) => Lights.GetChild(i).GetComponent<ModeBase>();
     Button Btn(string p) => diy.transform.Find("UI/Adjust/" + p).GetComponent<Button>();
@@ -17,21 +17,13 @@ public class DiyTests
     static string[] Lishi(string t) => File.ReadAllLines(GlobeClass.GetUser_FilePath() + "/Lishi" + t + ".txt");
     static PointerEventData Ev(Vector2 delta) => new PointerEventData(EventSystem.current) { position = Input.mousePosition, delta = delta };
 
-    // A PeiDeng scene with one object, then DIY loaded over it as HXBase.LoadScene does.
     void Start()
     {
         Host.Start();
         Host.SignIn();
         Host.Account();
         ProductDrag.gi = 0;
-        SceneManager.LoadScene("PeiDeng");
-        Engine.Frame();
-        floor = new GameObject("Floor");
-        FloatingController.Show();
-        MainController.DefaultBackGroud = SceneViewer.LoadScene(DataHelper.SelectSceneBySceneNumber("JXKT110").Rows[0]);
-        MainController.SceneId = "1";
-        GlobeClass.HideSceneName = "PeiDeng";
-        diy = Host.Scene("DIY", LoadSceneMode.Additive);
+        diy = Host.Diy();
     }
 
     GameObject Tile(string id)
@@ -78,7 +70,8 @@ public class DiyTests
     public void D1_StartBackHelpShare()
     {
         Start();
-        Assert.Same(MainController.DefaultBackGroud, Get<RawImage>("Back").texture);
+        GameObject floor = SceneManager.GetSceneByName("PeiDeng").GetRootGameObjects().Single();
+        Assert.Equal("JXKT110", Get<RawImage>("Back").texture.name);
         Assert.False(floor.activeSelf);
         Assert.Null(GameObject.Find("FloatingController"));
         Assert.Equal(0.5f, RenderSettings.ambientSkyColor.r);

@@ -20,6 +20,7 @@ public static class Host
     public static void Start(bool withServer = true)
     {
         Engine.Reset();
+        Program.RegisterScenes();
         server?.Stop();
         server = null;
         string root = Path.Combine(Path.GetTempPath(), "lighttest", Guid.NewGuid().ToString("N"));
@@ -95,18 +96,23 @@ public static class Host
         }
     }
 
-    /// <summary>Loads scene NAME built from Scenes/NAME.xml (what the scene holds), runs two frames, returns its root.</summary>
+    /// <summary>Loads scene NAME as the player builds it from Scenes/NAME.xml, runs two frames, returns its root of that name.</summary>
     public static GameObject Scene(string name, LoadSceneMode mode = LoadSceneMode.Single)
     {
-        GameObject root = null;
-        SceneManager.RegisterScene(name, () =>
-        {
-            root = UnityEngine.Object.Instantiate(Resources.Load("Scenes/" + name)) as GameObject;
-            root.name = name;
-        });
+        SceneManager.RegisterScene(name, () => Program.Build(name));
         SceneManager.LoadScene(name, mode);
         Engine.Frames(2);
-        return root;
+        return GameObject.Find(name);
+    }
+
+    /// <summary>PeiDeng, then DIY over it as the floating button's scene choice opens it with scene 1; returns DIY's root.</summary>
+    public static GameObject Diy()
+    {
+        Scene("PeiDeng");
+        Click(GameObject.Find("FloatingController"), "Button");
+        Click(GameObject.Find("SceneViewer"), "Panel/List/1");
+        Engine.Frames(2);
+        return GameObject.Find("DIY");
     }
 
     public static void Until(Func<bool> done, int frames = 3000)

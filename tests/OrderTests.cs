@@ -23,16 +23,13 @@ public class OrderTests
     {
         Host.Start();
         Host.SignIn();
-        PlanController.ReductionPlanPath = string.Empty;
-        s = Host.Scene("Order");
-        MainController.SceneId = "1";
-        MainController.Init.BackGroud.texture = new Texture2D(2, 2) { name = "JXKT110" };
+        s = Host.Diy();
         AmbientController.Init.SetAmbientIntensity(0.7f, true);
         Place("101*0");
         Place("103*1", 1);
         Place("101*2");
         Engine.Frame();
-        Host.Click(s, "UI/Plan");
+        Host.Click(s, "UI/Buttons/Plan");
         Host.Until(() => s.transform.Find("OrderWindows").gameObject.activeSelf);
         Engine.Frame();
     }
@@ -60,7 +57,9 @@ public class OrderTests
         PlanController.ReductionPlanPath = Dir + "/" + xml.Length;
         Directory.CreateDirectory(PlanController.ReductionPlanPath);
         File.WriteAllText(PlanController.ReductionPlanPath + "/ProgramList.xml", "<note" + xml + "</note>");
-        s = Host.Scene("Order");
+        Host.Scene("PeiDeng");
+        GlobeClass.HideSceneName = "PeiDeng";
+        s = Host.Scene("DIY", UnityEngine.SceneManagement.LoadSceneMode.Additive);
         Host.Until(() => GameObject.Find("WaitingBoxCanvas") == null);
         return ProductController.Init.LightPanel.GetComponentsInChildren<ModeBase>();
     }
@@ -71,7 +70,7 @@ public class OrderTests
         Host.Start();
         Host.SignIn();
         Assert.Empty(Restore(">"));
-        Host.Click(s, "UI/Plan");
+        Host.Click(s, "UI/Buttons/Plan");
         Engine.Frame();
         Assert.Single(Directory.GetDirectories(Dir));
         Assert.True(s.transform.Find("UI").gameObject.activeSelf);
