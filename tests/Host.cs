@@ -70,11 +70,12 @@ public static class Host
         GlobeClass.SetProductMenuAndContent();
     }
 
-    /// <summary>USER's account on the server stand-in, as registration leaves it; the server restarts on it.</summary>
-    public static void Account(string user = "tester")
+    /// <summary>USER's account on the server stand-in, with ATTRIBUTES and valid for 30 days, and the RECORDS beside it; the server restarts on them.</summary>
+    public static void Account(string user = "tester", string attributes = "role='1'", string records = "")
     {
         server.Stop();
-        File.WriteAllText(Path.Combine(ServerData, "data.xml"), "<data><user name='" + user + "' brand='" + BrandServer.BrandId + "' role='1'/></data>");
+        File.WriteAllText(Path.Combine(ServerData, "data.xml"), "<data><user name='" + user + "' brand='" + BrandServer.BrandId + "' " + attributes +
+            " expiration='" + DateTime.Now.AddDays(30).ToString("yyyy-MM-dd") + "'/>" + records + "</data>");
         server = BrandServer.Start(new Uri(GlobeClass.NetworkUrl).Port, ServerData);
     }
 

@@ -34,12 +34,10 @@ public class LoginTests
         return Host.ServerFile("server.log").Split('\n').Last(l => l.StartsWith(line)).Split(' ')[2];
     }
 
-    // An account on the server (password pw1, phone +86139), registered through the protocol.
-    static void Account(string name, string role = "1")
+    // An account on the server (password pw1, phone +86139) valid for 30 days, and RECORDS beside it.
+    static void Account(string name, string role = "1", string records = "")
     {
-        Post("a", "imagecode", "codeid", "c");
-        string id = Post("a", "sendsms", "codeid", "c", "imagecode", Code("IMAGECODE c"), "coutrycode", "+86", "tel", "139").Split('*')[1];
-        Post("a", "m_reg", "name", name, "password", "pw1", "coutrycode", "+86", "tel", "139", "type", role, "VerificationCode", Code("SMS"), "VerificationId", id);
+        Host.Account(name, "password='" + GlobeClass.MD5Encrypt("pw1") + "' coutrycode='+86' tel='139' role='" + role + "' permissions='111103'", records);
     }
 
     static void LogIn(GameObject login, string name, string password)
@@ -71,10 +69,10 @@ public class LoginTests
         Host.Click(view, "Panel/Ok");
     }
 
-    static void OpenRegist(GameObject login)
+    static void OpenRegist(GameObject login, string role = "1")
     {
         Host.Click(login, "LoginWindows/RegistBtn");
-        Host.Click(login, "SelectRoleWindows/1");
+        Host.Click(login, "SelectRoleWindows/" + role);
         Host.Until(() => Host.Shows("用户协议"));
         Host.Click(login, "UserAgreementWindows/Panel/Agree");
         Host.Until(() => Active(login, "RegistWindows"));
@@ -96,7 +94,7 @@ public class LoginTests
             Assert.Equal(File.ReadAllBytes(f), File.ReadAllBytes(GlobeClass.GetBrand_FilePath() + f.Substring(brand.Length)));
         Assert.Equal("0", GlobeClass.SceneClicks["2"]);
         Assert.Equal(new[] { "amy", GlobeClass.EncryptDES("pw1", "CHANGEME") }, DataHelper.GetLoginUser());
-        Assert.Equal(new[] { GlobeClass.MD5Encrypt("pw1"), "1", "示例灯饰", "111103", DateTime.Now.ToString("yyyy-MM-dd"), "1", "0" }, DataHelper.GetUserInformation("amy"));
+        Assert.Equal(new[] { GlobeClass.MD5Encrypt("pw1"), "1", "示例灯饰", "111103", DateTime.Now.AddDays(30).ToString("yyyy-MM-dd"), "1", "0" }, DataHelper.GetUserInformation("amy"));
         Assert.True(File.Exists(Host.Data + "/User/amy/UserScene.db"));
         Assert.Equal("1", UserDataHelper.Loginway);
         login = Scene();
@@ -117,11 +115,8 @@ public class LoginTests
         GlobeClass.NetworkApi = "http://127.0.0.1:1/front/?m=interface";
         GameObject login = Scene();
         LogIn(login, "amy", "pw1");
-        Host.Confirm("该账号已经过期");
-        DataHelper.SetUserInformation("amy", GlobeClass.MD5Encrypt("pw1"), "1", "示例灯饰", "111103", Later, "1", "2");
-        LogIn(login, "amy", "pw1");
         Host.Until(() => SceneManager.GetActiveScene().name == "PeiDeng");
-        Assert.Equal("3", DataHelper.GetUserInformation("amy")[6]);
+        Assert.Equal("1", DataHelper.GetUserInformation("amy")[6]);
         Assert.Equal("0", UserDataHelper.Loginway);
         Assert.Equal("amy", UserDataHelper.User_Name);
     }
@@ -143,7 +138,10 @@ public class LoginTests
         Submit(login, "RegistWindows/SumbitBtn", "注册成功", "RegistWindows/UserNameInputField", "Bob", "RegistWindows/PeopleNameInputField", "鲍勃",
             "RegistWindows/PassWordInputField", "pw1", "RegistWindows/SecondPassWordInputField", "pw1", "RegistWindows/VerificationCodeInputField", Code("SMS +8525551"));
         Assert.True(Active(login, "LoginWindows"));
-        Assert.StartsWith("1*1*鲍勃*5551*", Post("a", "nlogin", "name", "bob", "password", GlobeClass.MD5Encrypt("pw1"), "advid", "d"));
+        LogIn(login, "Bob", "pw1");
+        Host.Confirm("该账号已经过期，请更换账号");
+        Assert.Contains("nickname=\"鲍勃\" sex=\"\" coutrycode=\"+852\" tel=\"5551\" role=\"1\" brand=\"1\" expiration=\"" + DateTime.Now.ToString("yyyy-MM-dd") + "\"",
+            Host.ServerFile("data.xml"));
     }
 
     [Fact]
@@ -226,9 +224,9 @@ public class LoginTests
     public void RegistrationChecks()
     {
         Host.Start();
-        Account("amy");
+        Account("amy", "1", "<invitecode code='K1'/>");
         GameObject login = Scene();
-        OpenRegist(login);
+        OpenRegist(login, "4");
         string r = "RegistWindows/", s = r + "SumbitBtn";
         Submit(login, s, "请输入账号");
         Submit(login, s, "请输入密码", r + "UserNameInputField", "bob");
@@ -243,7 +241,8 @@ public class LoginTests
         Host.Confirm("图片验证码错误");
         ImageCode();
         Host.Until(() => Host.Shows("60秒"));
-        Submit(login, s, "验证码错误");
+        Submit(login, s, "邀请码错误", r + "InviteCodeInputField", "K2");
+        Submit(login, s, "验证码错误", r + "InviteCodeInputField", "K1");
         Submit(login, s, "该账号已存在", r + "VerificationCodeInputField", Code("SMS"), r + "UserNameInputField", "amy");
     }
 

@@ -204,6 +204,7 @@ public class BrandServer
                 if (new[] { "name", "nickname", "xingbie", "coutrycode", "tel" }.Any(k => V(k).Contains("*"))) return "-1*注册信息不能包含*号";
                 if (u != null) return "-1*该账号已存在";
                 if (!new[] { "1", "4", "5", "6" }.Contains(V("type"))) return "-1*请选择身份";
+                if (V("type") != "1" && !All("invitecode").Any(e => A(e, "code") == V("InviteCode"))) return "-1*邀请码错误";
                 if (!TakeSms(V("VerificationId"), V("VerificationCode"), V("coutrycode") + V("tel"))) return "-1*验证码错误";
                 Add("user", "name", name, "password", Md5(V("password")), "nickname", V("nickname"), "sex", V("xingbie"), "coutrycode", V("coutrycode"),
                     "tel", V("tel"), "role", V("type"), "brand", BrandId, "expiration", DateTime.Now.ToString("yyyy-MM-dd"), "permissions", Permissions,
@@ -240,6 +241,8 @@ public class BrandServer
         {
             case "nlogin":
                 if (V("password") != A(u, "password")) return "-1*密码错误";
+                DateTime until;
+                if (!DateTime.TryParse(A(u, "expiration"), out until) || DateTime.Now.Date >= until) return "-1*该账号已经过期，请更换账号";
                 if (V("advid") == string.Empty) return "-1*缺少设备码";
                 u.SetAttribute("device", Md5(V("advid")));
                 Save();
