@@ -151,8 +151,8 @@ public class DiyTests
         Host.Click(diy, "UI/Adjust/Size/Add");
         Get<Slider>("UI/Adjust/Rotation").value = 90;
         Assert.Equal(1.9f, m.Lights[0].intensity, 3);
-        Assert.Equal(79, m.Lights[1].range);
-        Assert.Equal(-790, m.Lights[1].transform.localPosition.z);
+        Assert.Equal(24, m.Lights[1].range);
+        Assert.Equal(-240, m.Lights[1].transform.localPosition.z);
         Assert.Equal(1.05f, m.transform.localScale.x, 3);
         Assert.Equal(90, m.transform.rotation.eulerAngles.z, 3);
         Get<Toggle>("UI/Adjust/Open").isOn = false;
@@ -281,7 +281,7 @@ public class DiyTests
         Start();
         ModeBase m = Place("101");
         Open(m);
-        Assert.False(Btn("Range/Add").interactable);
+        Assert.True(Btn("Range/Add").interactable);
         Assert.False(Btn("Plan/Pro").interactable || Btn("Plan/Next").interactable);
         foreach (var p in new[] { "Intensity/Add", "Intensity/Minus", "Range/Minus", "Range/Add", "Size/Add", "Size/Minus" })
         {
@@ -295,6 +295,8 @@ public class DiyTests
         Assert.Equal(0, m.Intensity, 3);
         Assert.Equal(30, m.Lights[0].range);
         Assert.InRange(m.Scale, 0.2f, 0.25f);
+        Open(m);
+        Assert.False(Btn("Range/Add").interactable);
     }
 
     [Fact]
@@ -311,8 +313,8 @@ public class DiyTests
         Assert.Equal(1, m.PlanIndex);
         Assert.True(Btn("Plan/Pro").interactable && !Btn("Plan/Next").interactable);
         Assert.Equal(1.2f, m.Intensity, 3);
-        Assert.Equal(50, m.Range);
-        Assert.True(Btn("Intensity/Add").interactable && !Btn("Range/Add").interactable);
+        Assert.Equal(15, m.Range);
+        Assert.True(Btn("Intensity/Add").interactable && Btn("Range/Add").interactable);
         Host.Click(diy, "UI/Adjust/Plan/Pro");
         Assert.Equal(2, m.Lights.Count);
         Assert.False(Btn("Intensity/Add").interactable);
