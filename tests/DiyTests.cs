@@ -32,14 +32,10 @@ public class DiyTests
         return diy.transform.Find("UI/Product/Scroll/List/" + id).gameObject;
     }
 
-    static void Drag(GameObject g, Vector2 delta, float x, float y)
+    // As the player's drag command: press on G, drag to X,Y, release.
+    static void Drag(GameObject g, float x, float y)
     {
-        var e = Ev(delta);
-        e.pointerPress = g;
-        ExecuteEvents.Execute(g, e, ExecuteEvents.beginDragHandler);
-        e.position = Input.mousePosition = new Vector2(x, y);
-        ExecuteEvents.Execute(g, e, ExecuteEvents.dragHandler);
-        ExecuteEvents.Execute(g, e, ExecuteEvents.endDragHandler);
+        Program.Drag(g, new Vector2(x, y));
         Engine.Frame();
     }
 
@@ -51,7 +47,7 @@ public class DiyTests
 
     ModeBase Place(string id)
     {
-        Drag(Tile(id), new Vector2(1, 0), 300, 200);
+        Drag(Tile(id), 100, 300);
         return Mode(Lights.childCount - 1);
     }
 
@@ -96,7 +92,7 @@ public class DiyTests
     public void D2_ProductList()
     {
         Start();
-        Host.Until(() => Tile("102").transform.Find("MainPanel/ProductImage").GetComponent<Image>().sprite != null);
+        Host.Until(() => Tile("101").transform.Find("MainPanel/ProductImage").GetComponent<Image>().sprite != null);
         Assert.Equal(new[] { "吸顶灯", "吊灯" }, diy.transform.Find("UI/Product/XiLie1/List").Cast<Transform>().Select(t => t.Find("Label").GetComponent<Text>().text));
         Assert.Equal("XD-101", Get<Text>("UI/Product/Scroll/List/101/MainPanel/ProductName").text);
         Series13();
@@ -118,12 +114,12 @@ public class DiyTests
     public void D3_DragPlacesProductsInThreeFormats()
     {
         Start();
-        Drag(Tile("101"), new Vector2(5, 1), 300, 200);
-        Drag(Tile("102"), new Vector2(5, 1), 400, 250);
+        Drag(Tile("101"), 100, 300);
+        Drag(Tile("102"), 150, 250);
         Series13();
-        Drag(Tile("103"), new Vector2(5, 1), 500, 300);
+        Drag(Tile("103"), 50, 350);
         Assert.Equal(new[] { "101*0", "102*1", "103*2" }, Lights.Cast<Transform>().Select(t => t.name));
-        Assert.Equal(new Vector3(400, 250), Lights.GetChild(1).position);
+        Assert.Equal(new Vector3(150, 250), Lights.GetChild(1).position);
         Assert.Equal(new[] { 1, 0, 2 }, Lights.Cast<Transform>().Select(t => t.GetComponent<ModeBase>().Lights.Count));
         Assert.Equal("3", Get<Text>("UI/LightSum").text);
         Assert.Equal(new[] { "103", "102", "101" }, Lishi("Light"));
@@ -334,7 +330,7 @@ public class DiyTests
         GameObject t = Tile("101");
         RectTransform list = Get<RectTransform>("UI/Product/Scroll/List");
         Engine.Frame();
-        Drag(t, new Vector2(1, 5), 300, 240);
+        Drag(t, t.transform.position.x + 1, t.transform.position.y + 40);
         Assert.Equal(0, Lights.childCount);
         Assert.NotEqual(0, list.anchoredPosition.y);
         var e = Ev(new Vector2(5, 1));
