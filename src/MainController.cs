@@ -297,7 +297,6 @@ public class MainController : MonoBehaviour {
                             GameObject mode = ModeTool.CreatModeObject(LoadTexture.bytes, type, gi,positon,scale, ProductController.Init.LightPanel);
                             if (mode != null)
                             {
-                               ProductDrag.gi++;
                                SetMode(mode);
                                 Resources.UnloadUnusedAssets();
                                 if (filePath.Substring(0, 7) == "file://")

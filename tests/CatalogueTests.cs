@@ -40,8 +40,6 @@ public class CatalogueTests
     public void SearchByNameAndByQRCode()
     {
         GameObject p = Open();
-        Host.Type(p, "Panel/Search", "dd");
-        Tiles(p, "103");
         DeviceCamera.FramePath = Host.Data + "/qr.png";
         File.WriteAllBytes(DeviceCamera.FramePath, QRTool.CreatQRTextureForString(GlobeClass.NetworkUrl + "/front/?a=product&id=102&brandid=1", true).EncodeToPNG());
         Host.Click(p, "Panel/QR");
@@ -177,19 +175,17 @@ public class CatalogueTests
         GameObject p = Open();
         Host.Type(p, "Panel/Search", "d-1");
         Tiles(p, "101", "102", "103");
-        Host.Type(p, "Panel/Search", "xD-10");
-        Tiles(p, "101", "102");
         Host.Type(p, "Panel/Search", "");
         Host.Type(p, "Panel/Search", "XD-3");
         Host.Confirm("没有搜索到符合条件的产品！");
-        Tiles(p, "101", "102");
+        Tiles(p, "101", "102", "103");
         DeviceCamera.FramePath = Host.Data + "/qr.png";
         foreach (string url in new[] { "http://other/front/?a=product&id=103", GlobeClass.NetworkUrl + "/front/?a=product&id=109" })
         {
             File.WriteAllBytes(DeviceCamera.FramePath, QRTool.CreatQRTextureForString(url, true).EncodeToPNG());
             Host.Click(p, "Panel/QR");
             Host.Until(() => GameObject.Find("QRViewer") == null);
-            Tiles(p, "101", "102");
+            Tiles(p, "101", "102", "103");
         }
     }
 

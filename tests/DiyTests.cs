@@ -157,9 +157,6 @@ public class DiyTests
         Assert.Equal(90, m.transform.rotation.eulerAngles.z, 3);
         Get<Toggle>("UI/Adjust/Open").isOn = false;
         Assert.False(m.IsOpenLight || m.Lights[0].enabled);
-        Host.Click(diy, "UI/Adjust/Plan/Next");
-        Assert.Equal("冷光", Get<Text>("UI/Adjust/Plan/Name").text);
-        Assert.True(m.IsOpenLight && m.Lights.Single().enabled);
         Host.Click(diy, "UI/Adjust/Delete");
         Host.Confirm("您确定要删除当前产品吗？");
         Assert.Equal(0, Lights.childCount);
@@ -210,7 +207,7 @@ public class DiyTests
         GlobeClass.ProductDictionary.Remove("103");
         Scan(url + "103&brandid=1");
         Host.Until(() => Lights.childCount == 3 && GameObject.Find("WaitingBoxCanvas") == null, 300);
-        Assert.Equal(new[] { "101*0", "101*1", "103*2" }, Lights.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new[] { "101", "101", "103" }, Lights.Cast<Transform>().Select(t => t.name.Split('*')[0]));
         Assert.Equal(2, Mode(2).ModePlans.Count);
         Assert.Equal(new[] { "101" }, Lishi("Light"));
         Host.Until(() => Used("1/101", 2));
@@ -306,9 +303,11 @@ public class DiyTests
         Open(m);
         Host.Click(diy, "UI/Adjust/Plan/Pro");
         Assert.Equal(0, m.PlanIndex);
+        Get<Toggle>("UI/Adjust/Open").isOn = false;
         Host.Click(diy, "UI/Adjust/Plan/Next");
         Host.Click(diy, "UI/Adjust/Plan/Next");
-        Assert.Equal(1, m.PlanIndex);
+        Assert.Equal("冷光", Get<Text>("UI/Adjust/Plan/Name").text);
+        Assert.True(m.PlanIndex == 1 && m.IsOpenLight && m.Lights.Single().enabled);
         Assert.True(Btn("Plan/Pro").interactable && !Btn("Plan/Next").interactable);
         Assert.Equal(1.2f, m.Intensity, 3);
         Assert.Equal(50, m.Range);

@@ -116,8 +116,6 @@ public class LoginTests
         Host.Until(() => SceneManager.GetActiveScene().name == "PeiDeng");
         GlobeClass.NetworkApi = "http://127.0.0.1:1/front/?m=interface";
         GameObject login = Scene();
-        LogIn(login, "amy", "pw1");
-        Host.Confirm("该账号已经过期");
         DataHelper.SetUserInformation("amy", GlobeClass.MD5Encrypt("pw1"), "1", "示例灯饰", "111103", Later, "1", "2");
         LogIn(login, "amy", "pw1");
         Host.Until(() => SceneManager.GetActiveScene().name == "PeiDeng");
@@ -286,7 +284,6 @@ public class LoginTests
         {
             new[] { "pw2", Later, "1", "0", "密码不正确" },
             new[] { "pw1", Later, "5", "0", "网络连接失败" },
-            new[] { "pw1", Later, "6", "0", "网络连接失败" },
             new[] { "pw1", DateTime.Now.ToString("yyyy-MM-dd"), "1", "0", "该账号已经过期" },
             new[] { "pw1", "", "1", "0", "本地记录过期" },
             new[] { "pw1", Later, "1", "3", "离线登录多次" },

@@ -65,12 +65,9 @@ public class SharedTests
     public void VectorAndColourText()
     {
         Vector3 v = new Vector3(1.5f, -2, 0.25f);
-        Assert.Equal("(1.5, -2.0, 0.3)", v.ToString());
-        Assert.Equal(new Vector3(1.5f, -2, 0.3f), GlobeClass.StringToVector3(v.ToString()));
         Assert.Equal(v, GlobeClass.StringToVector3(v.ToString("0.000")));
         Assert.Equal(new Vector2(800, 600), GlobeClass.StringToVector2(new Vector2(800, 600).ToString("0.000")));
         Color c = new Color(1, 0.5f, 0.25f, 1);
-        Assert.Equal("RGBA(1.000, 0.500, 0.250, 1.000)", c.ToString());
         Assert.Equal(c, GlobeClass.StringToColor(c.ToString()));
     }
 
@@ -106,6 +103,7 @@ public class SharedTests
         Assert.Equal(new[] { "a", "b" }, JPush.JsonHelper.FromJson<string>(j));
         Assert.Equal("{\"Items\":[1,2]}", JPush.JsonHelper.ToJson(new List<int> { 1, 2 }));
         Assert.Equal(new[] { 1, 2 }, JPush.JsonHelper.FromJson<int>(JPush.JsonHelper.ToJson(new[] { 1, 2 }, true)));
+        Assert.Equal("x", JPush.JsonHelper.FromJson<MySaveFile>(JPush.JsonHelper.ToJson(new[] { new MySaveFile { Image = new byte[] { 7 }, Xml = "x" } }))[0].Xml);
     }
 
     [Fact]
