@@ -11,16 +11,12 @@ namespace UnityEngine
     public static class Debug
     {
         public static ILogger logger { get; } = new Logger();
-        static void Write(LogType type, object message, string stack = "")
+        static void Write(LogType type, object message)
         {
-            Application.Raise(message + "", stack, type);
             if (logger.logEnabled || type == LogType.Exception) Console.Error.WriteLine((type == LogType.Log || type == LogType.Exception ? "" : type + ": ") + message);
         }
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString(), exception.StackTrace);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString());
     }
 }

@@ -9,10 +9,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-        internal static void Raise(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
-
         static string dataDir = Path.Combine(Path.GetTempPath(), "unity-standin");
         // Exists once asked for, as on a device.
         public static string persistentDataPath { get { Directory.CreateDirectory(dataDir); return dataDir; } set => dataDir = value; }

@@ -21,7 +21,7 @@ namespace UnityEngine
         static List<KeyValuePair<double, Object>> laterDestroy = new List<KeyValuePair<double, Object>>();
         internal static int frame;
 
-        internal sealed class InvokeCall { public MonoBehaviour owner; public string method; public double at; public float rate; }
+        internal sealed class InvokeCall { public MonoBehaviour owner; public string method; public double at; }
 
         public static void Frame()
         {
@@ -38,8 +38,8 @@ namespace UnityEngine
             foreach (var i in invokes.ToArray())
             {
                 if (!invokes.Contains(i) || Now < i.at - 1e-6) continue;
-                if (i.rate >= 0) i.at += Math.Max(i.rate, Time.deltaTime); else invokes.Remove(i);
-                if (i.owner == null) { invokes.Remove(i); continue; }
+                invokes.Remove(i);
+                if (i.owner == null) continue;
                 var m = Method(i.owner.GetType(), i.method);
                 if (m != null) Call(i.owner, m);
             }
@@ -184,7 +184,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine, method = method };
+            var co = new Coroutine { owner = owner, method = method };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -246,8 +246,8 @@ namespace UnityEngine
                 if (w.wait == co && !w.done) Step(w);
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate) =>
-            invokes.Add(new InvokeCall { owner = owner, method = method, at = Now + Math.Max(time, 0), rate = rate });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time) =>
+            invokes.Add(new InvokeCall { owner = owner, method = method, at = Now + Math.Max(time, 0) });
         #endregion
     }
 
@@ -263,7 +263,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
@@ -291,6 +290,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress => isDone ? 1f : 0f;
     }
 }

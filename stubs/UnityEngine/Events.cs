@@ -31,11 +31,6 @@ namespace UnityEngine.Events
         internal List<PersistentCall> persistent = new List<PersistentCall>();
         protected List<Delegate> calls = new List<Delegate>();
         protected void Add(Delegate d) { if (d != null) calls.Add(d); }
-        protected void Remove(Delegate d) { calls.Remove(d); }
-        public void RemoveAllListeners() => calls.Clear();
-        public int GetPersistentEventCount() => persistent.Count;
-        public string GetPersistentMethodName(int index) => persistent[index].method.Name;
-        public Object GetPersistentTarget(int index) => persistent[index].target;
         protected void Raise(object[] args)
         {
             foreach (var p in persistent.ToArray()) p.Invoke(args);
@@ -57,7 +52,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() => Raise(new object[0]);
     }
 
@@ -65,7 +59,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) => Raise(new object[] { arg0 });
     }
 
@@ -73,7 +66,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) => Raise(new object[] { arg0, arg1 });
     }
 
@@ -81,7 +73,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) => Raise(new object[] { arg0, arg1, arg2 });
     }
 }

@@ -29,7 +29,6 @@ namespace UnityEngine
         public Transform transform => rt;
         public bool activeSelf => active;
         public bool activeInHierarchy => !template && !destroyed && active && (rt.parentT == null || rt.parentT.go.activeInHierarchy);
-        public Scene scene => new Scene(rt.root.go.scene0);
 
         public void SetActive(bool value)
         {
@@ -44,8 +43,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type)) return rt;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { r.m_Type0, r.m_Type1 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             Prefabs.FillEmpty(c);
@@ -56,13 +54,11 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
         public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type, false).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -77,7 +73,6 @@ namespace UnityEngine
             r.AddRange(go.GetComponents(type));
             foreach (var c in go.rt.children.ToArray()) Collect(c.go, type, includeInactive, r);
         }
-        public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var r = new List<T>();

@@ -14,10 +14,7 @@ namespace UnityEngine
     public static class Resources
     {
         public static Object Load(string path) => Prefabs.Load(path);
-        public static T Load<T>(string path) where T : Object => Prefabs.Load(path) as T;
-        public static Object Load(string path, Type systemTypeInstance) => Prefabs.Load(path);
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     internal static class Prefabs

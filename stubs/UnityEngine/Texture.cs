@@ -80,7 +80,6 @@ namespace UnityEngine
             new ImageWriter().WritePng(TopDown(), width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
             return ms.ToArray();
         }
-        public byte[] EncodeToJPG() => EncodeToJPG(75);
         public byte[] EncodeToJPG(int quality)
         {
             var ms = new MemoryStream();
@@ -90,11 +89,8 @@ namespace UnityEngine
 
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public void Compress(bool highQuality) { }
 
         // The stand-in screen is blank (black).
-        public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
         {
             for (int y = 0; y < (int)source.height; y++)

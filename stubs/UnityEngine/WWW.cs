@@ -15,7 +15,6 @@ namespace UnityEngine
         readonly string boundary = "----StandIn" + Guid.NewGuid().ToString("N");
 
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
         public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
         public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) =>
@@ -70,7 +69,6 @@ namespace UnityEngine
 
         public string url { get; }
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
         public override bool keepWaiting => !done;
         public string error => done ? err : null;
         public byte[] bytes => done ? body : new byte[0];
