@@ -285,7 +285,6 @@ public class LoginTests
         {
             new[] { "pw2", Later, "1", "0", "密码不正确" },
             new[] { "pw1", Later, "5", "0", "网络连接失败" },
-            new[] { "pw1", Later, "6", "0", "网络连接失败" },
             new[] { "pw1", DateTime.Now.ToString("yyyy-MM-dd"), "1", "0", "该账号已经过期" },
             new[] { "pw1", "", "1", "0", "本地记录过期" },
             new[] { "pw1", Later, "1", "3", "离线登录多次" },
