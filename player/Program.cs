@@ -102,12 +102,13 @@ public static class Program
         }
     }
 
-    /// <summary>Presses on TARGET, drags to the screen point TO and releases there.</summary>
+    /// <summary>Presses on TARGET (the pointer enters it), drags to the screen point TO and releases there.</summary>
     public static void Drag(GameObject target, Vector2 to)
     {
         Vector2 from = target.transform.position;
         PointerEventData e = new PointerEventData(EventSystem.current) { position = from, delta = to - from, pointerPress = target, eligibleForClick = true };
         Input.mousePosition = from;
+        ExecuteEvents.Execute(target, e, ExecuteEvents.pointerEnterHandler);
         ExecuteEvents.Execute(target, e, ExecuteEvents.beginDragHandler);
         e.position = Input.mousePosition = to;
         ExecuteEvents.Execute(target, e, ExecuteEvents.dragHandler);
@@ -123,7 +124,8 @@ public static class Program
 
     static string Describe(Transform t)
     {
-        if (t.GetComponent<ModeBase>() != null) return "[light] " + t.localPosition;
+        if (t.GetComponent<ModeBase>() != null) return "[light] " + t.position + " x" + t.localScale.x;
+        if (t.GetComponent<RawImage>() != null && t.GetComponent<RawImage>().texture != null) return "[picture] " + t.GetComponent<RawImage>().texture.name;
         if (t.GetComponent<Slider>() != null) return "[slider] " + t.GetComponent<Slider>().value;
         if (t.GetComponent<Text>() != null) return "\"" + t.GetComponent<Text>().text.Replace("\n", "\\n") + "\"";
         if (t.GetComponent<InputField>() != null) return "[input] " + t.GetComponent<InputField>().text;
