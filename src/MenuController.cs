@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// 配灯场景菜单：选择场景后以叠加方式进入DIY场景
+/// 配灯场景菜单：选择场景或已保存的方案后以叠加方式进入DIY场景
 /// </summary>
 public class MenuController : MonoBehaviour
 {
@@ -22,12 +22,25 @@ public class MenuController : MonoBehaviour
     {
         SceneViewer.Show((id, Texture) =>
         {
-            MainController.DefaultBackGroud = Texture;
-            MainController.SceneId = id;
             SendMessageToServer.SendSceneMessage(id);
-            PlanController.ReductionPlanPath = string.Empty;
-            GlobeClass.HideSceneName = SceneManager.GetActiveScene().name;
-            SceneManager.LoadScene("DIY", LoadSceneMode.Additive);
+            OpenDIY(id, Texture, string.Empty);
         });
+    }
+
+    /// <summary>
+    /// 打开已保存的方案：以方案的场景和背景进入DIY场景并还原方案
+    /// </summary>
+    public void SelectPlan()
+    {
+        PlanViewer.Show((PlanPath, id, Texture) => OpenDIY(id, Texture, PlanPath));
+    }
+
+    void OpenDIY(string id, Texture2D Texture, string PlanPath)
+    {
+        MainController.DefaultBackGroud = Texture;
+        MainController.SceneId = id;
+        PlanController.ReductionPlanPath = PlanPath;
+        GlobeClass.HideSceneName = SceneManager.GetActiveScene().name;
+        SceneManager.LoadScene("DIY", LoadSceneMode.Additive);
     }
 }

@@ -63,11 +63,11 @@ public class PlanController : MonoBehaviour
             // Only the "Self" scene stores its own background image; other scenes record just the
             // background texture name.
             File.WriteAllBytes(DirPath + "/BackGroud.jpg", (MainController.Init.BackGroud.texture as Texture2D).EncodeToJPG(100));
-            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, "Self", time.ToString("yyyy-MM-dd hh:mm"));
+            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, "Self", time.ToString("yyyy-MM-dd HH:mm"));
         }
         else
         {
-            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, MainController.Init.BackGroud.texture.name, time.ToString("yyyy-MM-dd hh:mm"));
+            UserDataHelper.InsertPlan(PlanName, MainController.SceneId, MainController.Init.BackGroud.texture.name, time.ToString("yyyy-MM-dd HH:mm"));
         }
         OrderController.Init.SetOrderInformation(PlanName, MainController.SceneId, DirPath);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 
 /// <summary>
 /// 当前登录用户的信息与用户数据库
@@ -27,6 +28,14 @@ public static class UserDataHelper
     public static void InsertPlan(string planName, string sceneId, string sceneNumber, string time)
     {
         DataHelper.Execute(DataBase, CreatPlans + "INSERT OR REPLACE INTO plans VALUES(@p0, @p1, @p2, @p3)", planName, sceneId, sceneNumber, time);
+    }
+
+    /// <summary>
+    /// 所有方案记录，新的在前
+    /// </summary>
+    public static DataTable SelectAllPlan()
+    {
+        return DataHelper.Execute(DataBase, CreatPlans + "SELECT * FROM plans ORDER BY time DESC");
     }
     #endregion
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -45,6 +46,7 @@ public class OrderTests
         Assert.Contains("scale='(0.800, 0.800, 0.800)' planindex='1'", xml);
         var row = DataHelper.Execute(GlobeClass.GetUser_FilePath() + "/UserScene.db", "SELECT * FROM plans").Rows.Cast<System.Data.DataRow>().Single();
         Assert.Equal(new object[] { Path.GetFileName(plan), "1", "JXKT110" }, row.ItemArray.Take(3));
+        Assert.InRange(DateTime.Now - DateTime.ParseExact((string)row[3], "yyyy-MM-dd HH:mm", null), TimeSpan.Zero, TimeSpan.FromMinutes(2));
         Assert.False(s.transform.Find("UI").gameObject.activeSelf);
         Assert.Equal(new[] { "101", "103" }, Enumerable.Range(0, Rows.childCount).Select(i => Rows.GetChild(i).name));
         Assert.True(Host.Shows("编号：DD-103\n尺寸：800×600mm"));
@@ -52,28 +54,56 @@ public class OrderTests
         Assert.Equal("0", Total);
     }
 
-    static ModeBase[] Restore(string xml)
+    // PeiDeng, then plan NAME picked from its plan list; returns the lights that DIY restores.
+    static ModeBase[] OpenPlan(string name)
     {
-        PlanController.ReductionPlanPath = Dir + "/" + xml.Length;
-        Directory.CreateDirectory(PlanController.ReductionPlanPath);
-        File.WriteAllText(PlanController.ReductionPlanPath + "/ProgramList.xml", "<note" + xml + "</note>");
-        Host.Scene("PeiDeng");
-        GlobeClass.HideSceneName = "PeiDeng";
-        s = Host.Scene("DIY", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        Host.Click(Host.Scene("PeiDeng"), "Plans");
+        Host.Click(GameObject.Find("PlanViewer"), "Panel/List/" + name);
+        Engine.Frames(2);
         Host.Until(() => GameObject.Find("WaitingBoxCanvas") == null);
+        s = GameObject.Find("DIY");
         return ProductController.Init.LightPanel.GetComponentsInChildren<ModeBase>();
     }
 
     [Fact]
-    public void PlanRestoredInBothFormats()
+    public void P2_SavedPlanOpensFromTheList()
+    {
+        Open();
+        ModeBase[] m = OpenPlan(Path.GetFileName(Directory.GetDirectories(Dir).Single()));
+        Assert.Equal(new[] { "101*0", "103*1", "101*2" }, m.Select(x => x.name));
+        Assert.True(m.All(x => x.transform.localPosition == new Vector3(10, 20, 0)));
+        Assert.Equal(1, m[1].PlanIndex);
+        Assert.Equal(0.7f, RenderSettings.ambientSkyColor.r);
+        Assert.Equal("JXKT110", s.transform.Find("Back").GetComponent<RawImage>().texture.name);
+    }
+
+    // A plan of scene JXWS120 as an earlier save leaves it: its folder with ProgramList.xml and its row; then opened from the list.
+    static ModeBase[] Restore(string xml)
+    {
+        string name = "plan" + xml.Length;
+        Directory.CreateDirectory(Dir + "/" + name);
+        File.WriteAllText(Dir + "/" + name + "/ProgramList.xml", "<note" + xml + "</note>");
+        UserDataHelper.InsertPlan(name, "2", "JXWS120", "2026-01-02 19:08");
+        return OpenPlan(name);
+    }
+
+    [Fact]
+    public void PlanListAndBothFormats()
     {
         Host.Start();
         Host.SignIn();
+        UserDataHelper.InsertPlan("gone", "1", "JXKT110", "2026-01-02 09:15");
         Assert.Empty(Restore(">"));
+        Assert.Equal("JXWS120", s.transform.Find("Back").GetComponent<RawImage>().texture.name);
         Host.Click(s, "UI/Buttons/Plan");
         Engine.Frame();
         Assert.Single(Directory.GetDirectories(Dir));
         Assert.True(s.transform.Find("UI").gameObject.activeSelf);
+        Host.Click(Host.Scene("PeiDeng"), "Plans");
+        Assert.Equal(new[] { "2026-01-02 19:08", "2026-01-02 09:15" }, GameObject.Find("PlanViewer").GetComponentsInChildren<Text>().Select(t => t.text));
+        Host.Click(GameObject.Find("PlanViewer"), "Panel/List/gone");
+        Host.Confirm("文件不存在");
+        Assert.Null(GameObject.Find("DIY"));
         var m = Restore(" version='4.0'><ambient intensity='0.6' /><product name='999*1' /><product name='103*4' position='(5.000, -7.500, 0.000)' rotation='30.000' scale='(1.200, 1.200, 1.200)' planindex='1' intensity='2.500' range='8.000' isopenlight='False'></product><product name='101*6' position='(1, 2, 0)' scale='(1, 1, 1)' intensity='1' range='3' isopenlight='True'/>");
         Assert.Equal(new[] { "103*4", "101*6" }, m.Select(x => x.name));
         Assert.Equal(0.6f, RenderSettings.ambientSkyColor.r);
