@@ -32,17 +32,15 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
-    // Stand-in: tests and the host set the state; GetMouseButtonDown/Up report changes made by SetMouseButton until the next frame.
+    // Stand-in: tests and the host set the state; GetMouseButtonDown reports a press made by SetMouseButton until the next frame.
     public static class Input
     {
         static readonly bool[] buttons = new bool[3];
-        static readonly int[] downFrame = { -1, -1, -1 }, upFrame = { -1, -1, -1 };
+        static readonly int[] downFrame = { -1, -1, -1 };
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
@@ -56,11 +54,10 @@ namespace UnityEngine
         {
             if (buttons[button] == down) return;
             buttons[button] = down;
-            (down ? downFrame : upFrame)[button] = Next;
+            if (down) downFrame[button] = Next;
         }
         public static bool GetMouseButton(int button) => buttons[button];
         public static bool GetMouseButtonDown(int button) => downFrame[button] == Time.frameCount;
-        public static bool GetMouseButtonUp(int button) => upFrame[button] == Time.frameCount;
 
         public static void SetAxis(string name, float value) => axes[name] = value;
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
@@ -68,7 +65,7 @@ namespace UnityEngine
         // Clears all input state (Engine.Reset calls it).
         public static void Reset()
         {
-            for (int i = 0; i < 3; i++) { buttons[i] = false; downFrame[i] = upFrame[i] = -1; }
+            for (int i = 0; i < 3; i++) { buttons[i] = false; downFrame[i] = -1; }
             axes.Clear();
             mousePosition = Vector3.zero; touches = new Touch[0];
         }

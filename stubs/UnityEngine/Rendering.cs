@@ -18,10 +18,9 @@ namespace UnityEngine
             worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
         {
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var p);
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, null, out var p);
             return rect.rect.Contains(p);
         }
     }
