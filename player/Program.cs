@@ -69,14 +69,14 @@ public static class Program
                 Console.WriteLine("-- scene " + SceneManager.GetActiveScene().name);
                 break;
             case "type":
+                GameObject control = Find(w[1]);
                 string text = w.Length > 2 ? w[2] : string.Empty;
-                Slider slider = Find(w[1]).GetComponent<Slider>();
-                if (slider != null)
+                if (control.GetComponent<Slider>() != null)
                 {
-                    slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+                    control.GetComponent<Slider>().value = float.Parse(text, CultureInfo.InvariantCulture);
                     break;
                 }
-                InputField field = Find(w[1]).GetComponent<InputField>();
+                InputField field = control.GetComponent<InputField>();
                 field.text = text;
                 field.onEndEdit.Invoke(text);
                 break;

@@ -14,10 +14,7 @@ public class LoginTests
     // Scene "Login" as the player builds it (its services are roots of their own).
     static GameObject Scene()
     {
-        SceneManager.RegisterScene("Login", () => Program.Build("Login"));
-        SceneManager.LoadScene("Login");
-        Engine.Frames(2);
-        return GameObject.Find("Login");
+        return Host.Scene("Login");
     }
 
     static string Post(params string[] kv)
