@@ -477,9 +477,7 @@ public class AdjustController : MonoBehaviour
     /// <param name="tog"></param>
     public void LightChangeState(Toggle tog)
     {
-        // Execution continues unless both conditions hold, so a null LightMB on its own still
-        // reaches the assignment below.
-        if (IsGetProductInformation && LightMB == null)
+        if (IsGetProductInformation || LightMB == null)
         {
             return;
         }

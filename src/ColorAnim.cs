@@ -75,6 +75,10 @@ public class ColorAnim : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler
     void OnDisable()
     {
 
+        if (TargetGraphic == null)
+        {
+            return;
+        }
         if (interactable)
         {
             TargetGraphic.color = NormalColor;
@@ -104,7 +108,7 @@ public class ColorAnim : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler
             isPointInside = true;
         }
 
-        if (interactable && isPointInside)
+        if (interactable && isPointInside && TargetGraphic != null)
         {
             {
                 TargetGraphic.color = HighlightedColor;
@@ -117,7 +121,7 @@ public class ColorAnim : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler
     public void OnPointerExit(PointerEventData EventData)
     {
         isPointInside = false;
-        if (interactable)
+        if (interactable && TargetGraphic != null)
         {
             TargetGraphic.color = NormalColor;
             SetTargetGraphicListColor(NormalColor);

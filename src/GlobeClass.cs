@@ -98,8 +98,10 @@ public class GlobeClass : MonoBehaviour
                 }
             }
         }
-        catch 
+        catch (Exception ex)
         {
+            ProductDictionary = null;
+            WriteDebug.WriteLog(ex.Message);
         }
     }
 
@@ -285,8 +287,9 @@ public class GlobeClass : MonoBehaviour
                     LayoutMoves.Add(new LayoutMoveData(title, moveDatas));
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                WriteDebug.WriteLog(ex.Message);
                 LayoutMoves = new List<LayoutMoveData>();
             }
         }
@@ -548,8 +551,8 @@ public class GlobeClass : MonoBehaviour
 
     public static string GetUrlParameter(string Url, string ParameterName)
     {
-        Regex r = new Regex(@"(?:^|\?|&)" + ParameterName + @"=([^&]*)(?:&|$)");
-        Match m = r.Match(Url.ToLower());
+        Regex r = new Regex(@"(?:^|\?|&)" + ParameterName + @"=([^&]*)(?:&|$)", RegexOptions.IgnoreCase);
+        Match m = r.Match(Url);
 
         if (m.Success)
         {

@@ -373,6 +373,7 @@ public class MainController : MonoBehaviour {
         tex.ReadPixels(new Rect(0, 0, Texturewidth, Textureheight), 0, 0, false);
         string SceneImagePath = Application.persistentDataPath + "/SceneImage.jpg";
         File.WriteAllBytes(SceneImagePath, tex.EncodeToJPG(100));
+        Destroy(tex);
         WindowsUI.SetActive(true);
         ShareController.CreatShare(SceneImagePath);
     }

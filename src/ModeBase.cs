@@ -258,7 +258,12 @@ public class ModeBase : MonoBehaviour, IDragHandler, IPointerEnterHandler,
             if (Input.touchCount > 1)
             {
                 StopCoroutine("_LongPress");
-                if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)//当有触点移动
+                if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
+                {
+                    oldPosition1 = Input.GetTouch(0).position;
+                    oldPosition2 = Input.GetTouch(1).position;
+                }
+                else if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)//当有触点移动
                 {
                     Vector2 tempPosition1 = Input.GetTouch(0).position;
                     Vector2 tempPosition2 = Input.GetTouch(1).position;

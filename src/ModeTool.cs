@@ -45,6 +45,7 @@ public class ModeTool : MonoBehaviour {
             catch
             {
                 Destroy(ObjClone);
+                Destroy(TexturePng);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }
@@ -73,6 +74,7 @@ public class ModeTool : MonoBehaviour {
                 else
                 {
                     Destroy(ObjClone);
+                    Destroy(TexturePng);
                     
                     return null;
                 }
@@ -80,6 +82,7 @@ public class ModeTool : MonoBehaviour {
             catch
             {
                 Destroy(ObjClone);
+                Destroy(TexturePng);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }
@@ -133,6 +136,7 @@ public class ModeTool : MonoBehaviour {
             catch
             {
                 Destroy(ObjClone);
+                Destroy(TexturePng);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }
@@ -160,12 +164,14 @@ public class ModeTool : MonoBehaviour {
                 else
                 {
                     Destroy(ObjClone);
+                    Destroy(TexturePng);
                     return null;
                 }
             }
             catch
             {
                 Destroy(ObjClone);
+                Destroy(TexturePng);
                 UguiMessageBox.Show("提示", "文件不可用");
                 return null;
             }

@@ -726,5 +726,7 @@ public class OrderController : MonoBehaviour
         {
             UguiMessageBox.Show("提示", "保存失败，请重试");
         }
+
+        Destroy(pImagePicker);
     }
 }

@@ -57,6 +57,7 @@ public class PlanController : MonoBehaviour
         Directory.CreateDirectory(DirPath);
         string SceneImagePath = DirPath + "/SceneImage.jpg";
         File.WriteAllBytes(SceneImagePath, t.EncodeToJPG(100));
+        Destroy(t);
         CreatPlanXml(DirPath);
         if (MainController.SceneId == "Self")
         {

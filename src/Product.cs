@@ -268,9 +268,6 @@ public class Product : MonoBehaviour
                 products.Add(data);
             }
         }
-        // AllItems is updated even when nothing matches, so clearing the favourites filter would
-        // then show an empty list while the grid still shows the old one.
-        AllItems = products;
         if (products.Count == 0)
         {            
             UguiMessageBox.Show("提示", "没有搜索到符合条件的产品！",UguiMessageButtonStyle.Ok);
@@ -278,6 +275,7 @@ public class Product : MonoBehaviour
         }
         else
         {
+            AllItems = products;
             PPage.SetItems(products);
         }
         Resources.UnloadUnusedAssets();

@@ -149,7 +149,8 @@ public class ProductController : MonoBehaviour
 	{
 		XiLie1Object.gameObject.SetActive(false);
 		XiLie2Object.gameObject.SetActive(true);
-		StartCoroutine(GetXiLie2(id));
+		StopCoroutine("GetXiLie2");
+		StartCoroutine("GetXiLie2", id);
 
 
 	}
@@ -265,7 +266,7 @@ public class ProductController : MonoBehaviour
 		}
 		if (!ProductScrollRect.GetComponent<ScrollViewGrid>().enabled)
 		{
-			if (!IsBreak)
+			if (!IsBreak && id == LoadXilieId)
 			{
 				ProductScrollRect.GetComponent<ScrollViewGrid>().enabled = true;
 			}
@@ -326,7 +327,8 @@ public class ProductController : MonoBehaviour
 		{
 			// Marks the search as the current listing so a running series load stops adding items.
 			LoadXilieId = "select";
-			StartCoroutine(GetSelectProduct(SelectText.text));
+			StopCoroutine("GetSelectProduct");
+			StartCoroutine("GetSelectProduct", SelectText.text);
 		}
 
 	}
@@ -371,7 +373,7 @@ public class ProductController : MonoBehaviour
 		}
 		if (!ProductScrollRect.GetComponent<ScrollViewGrid>().enabled)
 		{
-			if (!IsBreak)
+			if (!IsBreak && LoadXilieId == "select")
 			{
 				ProductScrollRect.GetComponent<ScrollViewGrid>().enabled = true;
 			}

@@ -71,13 +71,15 @@ public class UguiWaitingBox : MonoBehaviour
 
     IEnumerator IStartWWW(WWW NetworkObject)
     {
-        // Suspends until the WWW request finishes, then hands the same object to whatever callback
-        // is current at that moment, not the one passed when this coroutine began.
+        // Suspends until the WWW request finishes, then hands it to the callback passed with it,
+        // unless the box's callback has been cleared meanwhile.
+        UnityAction<WWW> Complete = WaitingComplete;
+
         yield return NetworkObject;
 
-        if (WaitingComplete != null)
+        if (WaitingComplete != null && Complete != null)
         {
-            WaitingComplete(NetworkObject);
+            Complete(NetworkObject);
         }
     }
 

@@ -104,6 +104,11 @@ public class DiyTests
         Host.Click(diy, "UI/Product/Find");
         Tile("102");
         Assert.Equal(2, diy.transform.Find("UI/Product/Scroll/List").childCount);
+        Get<Button>("UI/Product/Find").onClick.Invoke();
+        Host.Type(diy, "UI/Product/Search", "dd");
+        Host.Click(diy, "UI/Product/Find");
+        Engine.Frames(3);
+        Assert.Equal(new[] { "103" }, diy.transform.Find("UI/Product/Scroll/List").Cast<Transform>().Select(t => t.name));
         Host.Click(diy, "UI/Product/Close");
         Host.Until(() => !diy.transform.Find("UI/Product").gameObject.activeSelf);
         Host.Click(diy, "UI/Buttons/Product");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,6 +16,14 @@ public class SharedTests
         Host.Start(false);
         Host.SignIn();
         Assert.Equal("13", GlobeClass.ProductMenuNodes[2].Attributes["tid"].Value);
+        string xml = GlobeClass.GetXml_Path() + "/products_content.xml", good = File.ReadAllText(xml);
+        File.WriteAllText(xml, good.Replace(" title=\"XD-102\"", ""));
+        GlobeClass.ProductDictionary = null;
+        GlobeClass.SetProductMenuAndContent();
+        Assert.Null(GlobeClass.ProductDictionary);
+        File.WriteAllText(xml, good);
+        GlobeClass.SetProductMenuAndContent();
+        Assert.Equal(3, GlobeClass.ProductDictionary.Count);
         GlobeClass.ResetProductContent();
         ProductData p = GlobeClass.ProductDictionary["101"];
         Assert.Equal(Host.Data + "/Files/1/uploadfile/XD-101.bluec", p.File_Path);
@@ -49,7 +58,7 @@ public class SharedTests
         string url = "http://h/front/?a=Product&brandid=1&id=101";
         Assert.Equal("101", GlobeClass.GetUrlParameter(url, "id"));
         Assert.Equal("1", GlobeClass.GetUrlParameter(url, "brandid"));
-        Assert.Equal("product", GlobeClass.GetUrlParameter(url, "a"));
+        Assert.Equal("Product", GlobeClass.GetUrlParameter(url, "a"));
         Assert.Equal("", GlobeClass.GetUrlParameter(url, "type"));
     }
 
@@ -117,6 +126,13 @@ public class SharedTests
         Assert.True(Host.Shows("加载中..."));
         Host.Until(() => got != null);
         Assert.NotEmpty(got);
+        var calls = new List<string>();
+        WWW first = new WWW(GlobeClass.NetworkApi, form), second = new WWW(GlobeClass.NetworkApi, form);
+        UguiWaitingBox.Show("加载中...", first, w => calls.Add("1" + (w == first)));
+        UguiWaitingBox.Show("加载中...", second, w => calls.Add("2" + (w == second)));
+        Host.Until(() => calls.Count == 2);
+        Engine.Frames(2);
+        Assert.Equal(new[] { "1True", "2True" }, calls.OrderBy(c => c));
         bool closed = false;
         UguiWaitingBox.Show("下载中...", new WWW("http://127.0.0.1:1/none"), w => { }, () => closed = true);
         GameObject box = UguiWaitingBox.WaitingBox, close = box.transform.Find("Panel/Close").gameObject;
@@ -157,6 +173,10 @@ public class SharedTests
         btn.interactable = true;
         Engine.Frame();
         Assert.Equal(Color.white, img.color);
+        GameObject bare = new GameObject("Bare", typeof(Button), typeof(ColorAnim));
+        Engine.Frame();
+        ExecuteEvents.Execute(bare, new PointerEventData(null), ExecuteEvents.pointerEnterHandler);
+        ExecuteEvents.Execute(bare, new PointerEventData(null), ExecuteEvents.pointerExitHandler);
         NavigationBase nav = T("Nav").GetComponent<NavigationBase>();
         nav.Right = Sprite.Create(null, default, default);
         nav.SetType(NavigationBase.NavigationType.Right);
