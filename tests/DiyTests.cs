@@ -63,7 +63,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D1_StartBackHelpShare()
+    public void StartBackHelpShare()
     {
         Start();
         GameObject floor = SceneManager.GetSceneByName("PeiDeng").GetRootGameObjects().Single();
@@ -89,7 +89,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D2_ProductList()
+    public void ProductList()
     {
         Start();
         Host.Until(() => Tile("101").transform.Find("MainPanel/ProductImage").GetComponent<Image>().sprite != null);
@@ -116,7 +116,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D3_DragPlacesProductsInThreeFormats()
+    public void DragPlacesProductsInThreeFormats()
     {
         Start();
         Drag(Tile("101"), 100, 300);
@@ -132,7 +132,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D4_AdjustProduct()
+    public void AdjustProduct()
     {
         Start();
         Series13();
@@ -158,7 +158,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D5_AmbientSlider()
+    public void AmbientSlider()
     {
         Start();
         GameObject a = diy.transform.Find("UI/Ambient").gameObject;
@@ -171,7 +171,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D6_SceneLibraryChangesBackground()
+    public void SceneLibraryChangesBackground()
     {
         Start();
         Host.Click(diy, "UI/Buttons/SceneKu");
@@ -192,7 +192,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D7_QrCodeAddsProduct()
+    public void QrCodeAddsProduct()
     {
         Start();
         string url = GlobeClass.NetworkUrl + "/front/?a=product&id=";
@@ -208,7 +208,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D7_QrCodeBranches()
+    public void QrCodeBranches()
     {
         Start();
         Scan("http://example.org/x");
@@ -220,7 +220,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D8_HistoryWindow()
+    public void HistoryWindow()
     {
         Start();
         Place("101");
@@ -239,7 +239,7 @@ public class DiyTests
     }
 
     [Fact]
-    public void D9_MoveZoomClick()
+    public void MoveZoomClick()
     {
         Start();
         ModeBase m = Place("102");

@@ -76,7 +76,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void L1_OnlineLoginSavesUserDownloadsBrandAndOpensPeiDeng()
+    public void OnlineLoginSavesUserDownloadsBrandAndOpensPeiDeng()
     {
         Host.Start();
         Account("amy");
@@ -103,7 +103,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void L2_OfflineLoginFromTheLocalRecord()
+    public void OfflineLoginFromTheLocalRecord()
     {
         Host.Start();
         Account("amy");
@@ -119,7 +119,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void L3_RegisterWithTheVerificationCode()
+    public void RegisterWithTheVerificationCode()
     {
         Host.Start();
         GameObject login = Scene();
@@ -142,7 +142,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void L4_ChangePasswordByOldPasswordAndByPhoneCode()
+    public void ChangePasswordByOldPasswordAndByPhoneCode()
     {
         Host.Start();
         Account("amy");
@@ -164,7 +164,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void L5_UpdateNoticeOpensTheLinkAndQuits()
+    public void UpdateNoticeOpensTheLinkAndQuits()
     {
         Host.Start();
         File.WriteAllText(Path.Combine(Host.ServerData, "version.txt"), "4.1");
@@ -175,7 +175,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void L6_HeartbeatReturnsToLoginWhenAnotherDeviceLogsIn()
+    public void HeartbeatReturnsToLoginWhenAnotherDeviceLogsIn()
     {
         Host.Start();
         foreach (string role in new[] { "5", "6" })
@@ -194,7 +194,7 @@ public class LoginTests
     }
 
     [Fact]
-    public void L7_HelpLinksQuitAndPush()
+    public void HelpLinksQuitAndPush()
     {
         Host.Start();
         JPush.JPushBinding.InitGameObject = null;

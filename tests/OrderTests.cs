@@ -66,7 +66,7 @@ public class OrderTests
     }
 
     [Fact]
-    public void P2_SavedPlanOpensFromTheList()
+    public void SavedPlanOpensFromTheList()
     {
         Open();
         ModeBase[] m = OpenPlan(Path.GetFileName(Directory.GetDirectories(Dir).Single()));
