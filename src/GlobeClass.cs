@@ -328,139 +328,139 @@ public class GlobeClass : MonoBehaviour
 
     public static string GetZF_Path()
     {
-        string puath = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/" + "uploadfile";
+        string path = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/" + "uploadfile";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetUserProduct_Path()
     {
-        string puath = Application.persistentDataPath + "/Files/user/" + UserDataHelper.User_Name;
+        string path = Application.persistentDataPath + "/Files/user/" + UserDataHelper.User_Name;
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetHelp_Path()
     {
-        string puath = Application.persistentDataPath + "/Files/help";
+        string path = Application.persistentDataPath + "/Files/help";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetZDYHP_Path()
     {
-        string puath = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/" + UserDataHelper.Brand + "/ZDYHP";
+        string path = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/" + UserDataHelper.Brand + "/ZDYHP";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetZJBDX_Path()
     {
-        string puath = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/" + UserDataHelper.Brand + "/ZJBDX";
+        string path = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/" + UserDataHelper.Brand + "/ZJBDX";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetUserPlan_Path()
     {
-        string puath = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/Plan";
+        string path = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/Plan";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetScene_Path()
     {
-        string puath = Application.persistentDataPath + "/Files/scene";
+        string path = Application.persistentDataPath + "/Files/scene";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetProduct_Path()
     {
         if (UserDataHelper.Role == "5") return GetUserProduct_Path();
 
-        string puath = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/" + "uploadfile";
+        string path = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/" + "uploadfile";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetXml_Path()
     {
-        string puath = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/xml";
+        string path = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/xml";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetApp_FilePath()
     {
-        string puath = Application.persistentDataPath + "/Files";
+        string path = Application.persistentDataPath + "/Files";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetApp_Temp()
     {
-        string puath = Application.persistentDataPath + "/Files/Temp";
+        string path = Application.persistentDataPath + "/Files/Temp";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetBrand_TempPath()
     {
-        string puath = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/temp";
+        string path = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand + "/temp";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetBrand_FilePath()
     {
-        string puath = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand;
+        string path = Application.persistentDataPath + "/Files/" + UserDataHelper.Brand;
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetUser_FilePath()
     {
-        string puath = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name;
+        string path = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name;
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetUser_VRPath()
     {
-        string puath = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/VR";
+        string path = Application.persistentDataPath + "/User/" + UserDataHelper.User_Name + "/VR";
 
-        if (!Directory.Exists(puath)) Directory.CreateDirectory(puath);
+        if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 
-        return puath;
+        return path;
     }
 
     public static string GetPinhuaImage_Path()
@@ -526,8 +526,7 @@ public class GlobeClass : MonoBehaviour
     public static UniWebViewEdgeInsets GetInsetsByHeight(UniWebViewEdgeInsets insets)
     {
         float rate = UniWebViewHelper.screenHeight / 768f;
-        UniWebViewEdgeInsets newInsets = insets;
-        newInsets = new UniWebViewEdgeInsets(Mathf.FloorToInt(insets.top * rate), Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024f * rate) / 2f + insets.left * rate), Mathf.FloorToInt(insets.bottom * rate), Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024f * rate) / 2f + insets.right * rate));
+        UniWebViewEdgeInsets newInsets = new UniWebViewEdgeInsets(Mathf.FloorToInt(insets.top * rate), Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024f * rate) / 2f + insets.left * rate), Mathf.FloorToInt(insets.bottom * rate), Mathf.FloorToInt((UniWebViewHelper.screenWidth - 1024f * rate) / 2f + insets.right * rate));
 
         return newInsets;
     }
@@ -535,8 +534,7 @@ public class GlobeClass : MonoBehaviour
     public static UniWebViewEdgeInsets GetInsetByWidth(UniWebViewEdgeInsets insets)
     {
         float rate = UniWebViewHelper.screenWidth / 1024f;
-        UniWebViewEdgeInsets newInsets = insets;
-        newInsets = new UniWebViewEdgeInsets(Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768f * rate) / 2f + insets.top * rate), Mathf.FloorToInt(insets.left * rate), Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768f * rate) / 2f + insets.bottom * rate), Mathf.FloorToInt(insets.right * rate));
+        UniWebViewEdgeInsets newInsets = new UniWebViewEdgeInsets(Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768f * rate) / 2f + insets.top * rate), Mathf.FloorToInt(insets.left * rate), Mathf.FloorToInt((UniWebViewHelper.screenHeight - 768f * rate) / 2f + insets.bottom * rate), Mathf.FloorToInt(insets.right * rate));
 
         return newInsets;
     }
@@ -544,8 +542,7 @@ public class GlobeClass : MonoBehaviour
     public static string MD5Encrypt(string EncryptString)
     {
         MD5 md5 = new MD5CryptoServiceProvider();
-        string md5str = string.Empty;
-        md5str = BitConverter.ToString(md5.ComputeHash(Encoding.ASCII.GetBytes(EncryptString))).Replace("-", string.Empty);
+        string md5str = BitConverter.ToString(md5.ComputeHash(Encoding.ASCII.GetBytes(EncryptString))).Replace("-", string.Empty);
         return md5str.ToLower();
     }
 
@@ -616,7 +613,7 @@ public class GlobeClass : MonoBehaviour
     /// <returns></returns>
     public static Vector2 GetRectSize(RectTransform RT)
     {
-        return (Vector2)new Bounds((Vector2)RT.rect.center, RT.rect.size).size;
+        return new Bounds(RT.rect.center, RT.rect.size).size;
     }
 
     public static void ClearMemory()
