@@ -94,11 +94,11 @@ public class AdjustController : MonoBehaviour
             {
                 LightMB.Lights[i].intensity = LightMB.Intensity;
                 LightMB.Lights[i].range = LightMB.Range;
-                Vector3 Loacalposition = LightMB.Lights[i].transform.localPosition;
+                Vector3 LocalPosition = LightMB.Lights[i].transform.localPosition;
 
                 if (LightMB.Lights[i].type == LightType.Point)
                 {
-                    LightMB.Lights[i].transform.localPosition = new Vector3(Loacalposition.x, Loacalposition.y, -LightMB.Range * 10);
+                    LightMB.Lights[i].transform.localPosition = new Vector3(LocalPosition.x, LocalPosition.y, -LightMB.Range * 10);
                 }
             }
         }
@@ -446,9 +446,9 @@ public class AdjustController : MonoBehaviour
 
             if (LightMB.Lights[i].type == LightType.Point)
             {
-                Vector3 Loacalposition = LightMB.Lights[i].transform.localPosition;
+                Vector3 LocalPosition = LightMB.Lights[i].transform.localPosition;
                 // A point light's z depth follows its range: range 5 gives a local z of -50.
-                LightMB.Lights[i].transform.localPosition = new Vector3(Loacalposition.x, Loacalposition.y, -range * 10);
+                LightMB.Lights[i].transform.localPosition = new Vector3(LocalPosition.x, LocalPosition.y, -range * 10);
             }
         }
 

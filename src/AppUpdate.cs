@@ -138,23 +138,23 @@ public class AppUpdate : MonoBehaviour
     /// </summary>
     bool NeedUpdate(String ServerVersion)
     {
-        string[] Vs = ServerVersion.Split('.');
-        string[] Sz = GlobeClass.AppVersion.Split('.');
+        string[] ServerParts = ServerVersion.Split('.');
+        string[] AppParts = GlobeClass.AppVersion.Split('.');
         int i = 0;
-        for (; i < Sz.Length; i++)  //对号，
+        for (; i < AppParts.Length; i++)  //对号，
         {
-            if (i > Vs.Length - 1)
+            if (i > ServerParts.Length - 1)
             {
                 return false;
             }
-            if (int.Parse(Sz[i]) < int.Parse(Vs[i]))
+            if (int.Parse(AppParts[i]) < int.Parse(ServerParts[i]))
                 return true;
-            else if (int.Parse(Sz[i]) > int.Parse(Vs[i]))
+            else if (int.Parse(AppParts[i]) > int.Parse(ServerParts[i]))
                 return false;
         }
         // Installed parts all matched and the server has more parts, so the server version is
         // longer and counts as newer unless its last part is empty.
-        if (i < Vs.Length && !string.IsNullOrEmpty(Vs[Vs.Length - 1]))
+        if (i < ServerParts.Length && !string.IsNullOrEmpty(ServerParts[ServerParts.Length - 1]))
             return true;
         return false;
     }

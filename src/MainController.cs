@@ -281,7 +281,7 @@ public class MainController : MonoBehaviour {
                         if (string.IsNullOrEmpty(LoadTexture.error))
                         {
                             string gi=product_id + "*" + ProductDrag.gi.ToString();
-                            Vector3 positon = Vector3.zero;
+                            Vector3 position = Vector3.zero;
                             Vector3 scale = Vector3.one;
                             string[] ext = filePath.Split('.');
                             string extName = ext[ext.Length - 1].ToLower();
@@ -294,7 +294,7 @@ public class MainController : MonoBehaviour {
                             {
                                 type = ModeTool.ModeType.png;
                             }
-                            GameObject mode = ModeTool.CreatModeObject(LoadTexture.bytes, type, gi,positon,scale, ProductController.Init.LightPanel);
+                            GameObject mode = ModeTool.CreatModeObject(LoadTexture.bytes, type, gi,position,scale, ProductController.Init.LightPanel);
                             if (mode != null)
                             {
                                SetMode(mode);

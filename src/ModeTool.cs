@@ -18,13 +18,13 @@ public class ModeTool : MonoBehaviour {
     /// </summary>
     /// <param name="GOName"></param>
     /// <param name="FilePath"></param>
-    public static GameObject  CreatModeObject(string GOName, string FilePath, Vector3 localpositon, Vector3 scale, Transform ParentTransform, int PlanIndex = 0)
+    public static GameObject  CreatModeObject(string GOName, string FilePath, Vector3 localposition, Vector3 scale, Transform ParentTransform, int PlanIndex = 0)
     {
         FileInfo file = new FileInfo(FilePath);
         GameObject ObjClone = (GameObject)GameObject.Instantiate(Resources.Load("LightMode"));
         ObjClone.name = GOName;
         ObjClone.transform.SetParent(ParentTransform, false);
-        ObjClone.transform.localPosition =localpositon;
+        ObjClone.transform.localPosition =localposition;
         ObjClone.transform.localScale = scale;
         Texture2D TexturePng = new Texture2D(1, 1, TextureFormat.RGBA32, false);
         byte[] DefaultImage = null;
@@ -105,17 +105,17 @@ public class ModeTool : MonoBehaviour {
     /// <param name="bytes"></param>
     /// <param name="type"></param>
     /// <param name="GOName"></param>
-    /// <param name="positon"></param>
+    /// <param name="position"></param>
     /// <param name="scale"></param>
     /// <param name="ParentTransform"></param>
     /// <param name="PlanIndex"></param>
     /// <returns></returns>
-    public static GameObject CreatModeObject(byte[] bytes, ModeType type, string GOName, Vector3 positon, Vector3 scale, Transform ParentTransform,int PlanIndex = 0)
+    public static GameObject CreatModeObject(byte[] bytes, ModeType type, string GOName, Vector3 position, Vector3 scale, Transform ParentTransform,int PlanIndex = 0)
     {
         GameObject ObjClone = (GameObject)GameObject.Instantiate(Resources.Load("LightMode"));
         ObjClone.name = GOName;
         ObjClone.transform.SetParent(ParentTransform, false);
-        ObjClone.transform.localPosition = positon;
+        ObjClone.transform.localPosition = position;
         ObjClone.transform.localScale = scale;
         Texture2D TexturePng = new Texture2D(1, 1, TextureFormat.RGBA32, false);
         byte[] DefaultImage = null;

@@ -584,12 +584,12 @@ public class OrderController : MonoBehaviour
         {
             OrderProduct OP = ProductList.GetChild(i).GetComponent<OrderProduct>();
             string UnitPrice = OP.Price.ToString();
-            string Nub = OP.Sum.ToString();
+            string Sum = OP.Sum.ToString();
             string Note = OP.Note;
             string ProductId = ProductList.GetChild(i).name;
             // Each product becomes "id*price*qty*note" and products are joined by '$'; notes have
             // '*' removed when editing ends for this reason.
-            ProductsInformation = ProductsInformation + ProductId + "*" + UnitPrice + "*" + Nub + "*" + Note;
+            ProductsInformation = ProductsInformation + ProductId + "*" + UnitPrice + "*" + Sum + "*" + Note;
             if (i != ProductList.childCount - 1)
             {
                 ProductsInformation += "$";

@@ -111,10 +111,10 @@ public class UguiWaitingBox : MonoBehaviour
     {
         if (WaitingBox == null)
         {
-            GameObject awaiybox = Instantiate(Resources.Load("WaitingBoxCanvas")) as GameObject;
-            awaiybox.name = "WaitingBoxCanvas";
-            awaiybox.GetComponent<UguiWaitingBox>().ShowBox(message);
-            WaitingBox = awaiybox;
+            GameObject box = Instantiate(Resources.Load("WaitingBoxCanvas")) as GameObject;
+            box.name = "WaitingBoxCanvas";
+            box.GetComponent<UguiWaitingBox>().ShowBox(message);
+            WaitingBox = box;
         }
         else
         {
@@ -129,10 +129,10 @@ public class UguiWaitingBox : MonoBehaviour
     {
         if (WaitingBox == null)
         {
-            GameObject awaiybox = Instantiate(Resources.Load("WaitingBoxCanvas")) as GameObject;
-            awaiybox.name = "WaitingBoxCanvas";
-            awaiybox.GetComponent<UguiWaitingBox>().ShowBox(message, wwwObject, Complete);
-            WaitingBox = awaiybox;
+            GameObject box = Instantiate(Resources.Load("WaitingBoxCanvas")) as GameObject;
+            box.name = "WaitingBoxCanvas";
+            box.GetComponent<UguiWaitingBox>().ShowBox(message, wwwObject, Complete);
+            WaitingBox = box;
         }
         else
         {
@@ -153,10 +153,10 @@ public class UguiWaitingBox : MonoBehaviour
     {
         if (WaitingBox == null)
         {
-            GameObject awaiybox = Instantiate(Resources.Load("WaitingBoxCanvas")) as GameObject;
-            awaiybox.name = "WaitingBoxCanvas";
-            awaiybox.GetComponent<UguiWaitingBox>().ShowBox(message, wwwObject, Complete, WaitClose);
-            WaitingBox = awaiybox;
+            GameObject box = Instantiate(Resources.Load("WaitingBoxCanvas")) as GameObject;
+            box.name = "WaitingBoxCanvas";
+            box.GetComponent<UguiWaitingBox>().ShowBox(message, wwwObject, Complete, WaitClose);
+            WaitingBox = box;
         }
         else
         {
