@@ -46,7 +46,7 @@ public class AdjustController : MonoBehaviour
         LightMB = MainController.Init.SelectMode;
 
         // A product with no plans cannot be adjusted, so the user is offered its deletion instead.
-        if (LightMB.GetComponent<ModeBase>().ModePlans.Count > 0)
+        if (LightMB.ModePlans.Count > 0)
         {
             //获得当前选中状态的物体
             if (!gameObject.activeSelf)

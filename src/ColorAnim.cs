@@ -110,10 +110,8 @@ public class ColorAnim : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler
 
         if (interactable && isPointInside && TargetGraphic != null)
         {
-            {
-                TargetGraphic.color = HighlightedColor;
-                SetTargetGraphicListColor(HighlightedColor);
-            }
+            TargetGraphic.color = HighlightedColor;
+            SetTargetGraphicListColor(HighlightedColor);
         }
 
     }

@@ -87,7 +87,7 @@ public class ImageViewer : MonoBehaviour
 		if (!string.IsNullOrEmpty (result)) {
 
 			WWW loadtexture = new WWW ("file://" + result);
-			yield return (loadtexture);
+			yield return loadtexture;
 
 			// On a load error the callback is never called, and the caller receives nothing.
 			if (string.IsNullOrEmpty (loadtexture.error) && loadtexture.texture != null) {
@@ -140,7 +140,7 @@ public class ImageViewer : MonoBehaviour
 	{
 		if (!string.IsNullOrEmpty (result)) {
 			WWW loadtexture = new WWW ("file://" + result);
-			yield return (loadtexture);
+			yield return loadtexture;
 
 			if (string.IsNullOrEmpty (loadtexture.error) && loadtexture.texture != null) {
 

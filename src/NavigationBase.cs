@@ -12,8 +12,6 @@ public class NavigationBase : MonoBehaviour {
   /// </summary>
   public Sprite Middle, Left, Right;
   public Image BackGround;
-  public NavigationBase() {
-  }
   public void SetType(NavigationType Type) {
     // Any value outside the three cases leaves the current sprite unchanged.
     switch(Type) {

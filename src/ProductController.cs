@@ -280,8 +280,7 @@ public class ProductController : MonoBehaviour
 	/// </summary>
 	private string GetXiliePid(string id)
 	{
-		string Pid = string.Empty;
-		Pid = XiLie1Pid;
+		string Pid = XiLie1Pid;
 		foreach (XmlNode node in GlobeClass.ProductMenuNodes)
 		{
 			if (node.Attributes["tid"].Value == id)

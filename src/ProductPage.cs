@@ -84,7 +84,7 @@ public class ProductPage : PageListBase
         float spacingY = 0;
         // With a single row there is no gap to share out, which also avoids dividing by zero.
         if (PageHeight > 1)         
-            spacingY = (LayoutHeight - (PageHeight) * GridList.cellSize.y - GridList.padding.top - GridList.padding.bottom) / (PageHeight - 1);
+            spacingY = (LayoutHeight - PageHeight * GridList.cellSize.y - GridList.padding.top - GridList.padding.bottom) / (PageHeight - 1);
         // When the gap would go over MaxSpacingY the row count stays the same; only the gap is
         // capped.
         if (spacingY > MaxSpacingY)
@@ -96,7 +96,7 @@ public class ProductPage : PageListBase
         pageItems = PageHeight * 5;
         #endregion
         //计算产品列表UI大小
-        float listwidth = 5 * GridList.cellSize.x + (4) * GridList.spacing.x + GridList.padding.left + GridList.padding.right;
+        float listwidth = 5 * GridList.cellSize.x + 4 * GridList.spacing.x + GridList.padding.left + GridList.padding.right;
         float listheight = PageHeight * GridList.cellSize.y + (PageHeight - 1) * GridList.spacing.y + GridList.padding.top + GridList.padding.bottom;
         List.sizeDelta = new Vector2(listwidth, listheight);
 

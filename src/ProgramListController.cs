@@ -52,7 +52,7 @@ public class ProgramListController : MonoBehaviour
                         // the image button's parent name.
                         go.name = ProductId;
                         go.transform.SetParent(ProgramList, false);
-                        go.transform.FindChild("Num/Text").GetComponent<Text>().text = (Index).ToString();
+                        go.transform.FindChild("Num/Text").GetComponent<Text>().text = Index.ToString();
                         go.transform.FindChild("ProductType").GetComponent<Text>().text = data.ParentName;
                         go.transform.FindChild("ProductSize").GetComponent<Text>().text = data.Size;
                         go.transform.FindChild("ProductName").GetComponent<Text>().text = data.Name;
